@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Proto;
-using Cross;
 
 /// <summary>
 /// Settings form: shows the player's uid, toggles background music and sound effects, redeems a

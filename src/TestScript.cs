@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Google.ProtocolBuffers;
 
 public class TestScript : MonoBehaviour
 {

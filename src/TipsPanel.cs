@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using HK_Data;
-using HK_Net;
-using Proto;
 using DG.Tweening;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Assets.Scripts.Game.Framework;
-using DRCSetting;
 using UnityEngine;
 using UnityEngine.UI;
 

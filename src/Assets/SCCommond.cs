@@ -1,12 +1,5 @@
 using MsgPack.Serialization;
-using Google.ProtocolBuffers;
-using HK_Net.Messages;
-using Proto.Common;
 using System.Security.Cryptography;
-using com.belvadex.bubbles.proto2msg;
-using com.google.protobuf;
-using Com.Meltara.Zhouyi.Commonmsg.Message;
-using com.com.meltara.console.messages;
 
 /// <summary>
 /// proto-gen自动生成，请勿修改
