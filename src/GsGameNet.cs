@@ -81,6 +81,7 @@ public class GsGameNet
         MsgCenter.RegHandler((short)MsgInfo.ConnectError, ConnectError);
         MsgCenter.RegHandler((short)MsgInfo.SendError, SendError);
         MsgCenter.RegHandler((short)MsgInfo.RevError, RevError);
+        MsgCenter.RegHandler((short)MsgInfo.MsgRespone, OnRecv);
         MsgCenter.RegHandler((short)MsgInfo.MsgWarRespone, OnRecvWar);
         MsgCenter.RegHandler((short)MsgInfo.MsgServerMessage, OnRecvServerMessage);
         Debuger.Log("OnContent");
