@@ -19,7 +19,7 @@ public class FileUtils : MySingleton<FileUtils>
         {
             return File.ReadAllText(path);
         }
-        TextAsset asset = Resources.Load("Config/" + name) as TextAsset;
+        TextAsset asset = Resources.Load<TextAsset>("Config/" + name);
         if (asset != null)
         {
             return asset.text;

@@ -17,7 +17,7 @@ public class SoundManager : Singleton<SoundManager>
         {
             return;
         }
-        source.clip = Resources.Load("Sound/" + clipName) as AudioClip;
+        source.clip = Resources.Load<AudioClip>("Sound/" + clipName);
         source.loop = loop;
         source.Play();
     }
