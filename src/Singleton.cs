@@ -15,7 +15,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
         {
             if (instance == null)
             {
-                instance = (T)Object.FindObjectOfType(typeof(T));
+                instance = FindObjectOfType<T>();
                 if (instance == null)
                 {
                     GameObject go = new GameObject(typeof(T).Name);
