@@ -16,9 +16,6 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
     public class BaseEventData
     {
@@ -44,33 +41,11 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Screen-space overlay canvas: no camera.</summary>
         public Camera pressEventCamera { get { return null; } }
-        public Camera enterEventCamera { get { return null; } }
     }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
-
-    /// <summary>Receives every pointer event; subclasses override the ones they want.</summary>
-    public class EventTrigger : MonoBehaviour,
-        IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler,
-        ISelectHandler, IDeselectHandler, IUpdateSelectedHandler
-    {
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
-        public virtual void OnPointerDown(PointerEventData eventData) { }
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerClick(PointerEventData eventData) { }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData) { }
-        public virtual void OnEndDrag(PointerEventData eventData) { }
-        public virtual void OnDrop(PointerEventData eventData) { }
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
-        public virtual void OnUpdateSelected(BaseEventData eventData) { }
     }
 
     /// <summary>
@@ -206,7 +181,7 @@ namespace UnityEngine.EventSystems
         internal static bool Draggable(GameObject go)
         {
             foreach (Component c in go.components)
-                if (c is IDragHandler && (!(c is Behaviour b) || b.isActiveAndEnabled) && !(c is EventTrigger) && !(c is UnityEngine.UI.ScrollRect))
+                if (c is IDragHandler && (!(c is Behaviour b) || b.isActiveAndEnabled) && !(c is UnityEngine.UI.ScrollRect))
                     return true;
             return false;
         }

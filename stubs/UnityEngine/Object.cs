@@ -9,9 +9,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
     public class MissingReferenceException : Exception
     {
         public MissingReferenceException(string message) : base(message) { }
@@ -49,8 +46,6 @@ namespace UnityEngine
         /// <summary>Destroys obj at the end of the first frame that ends t seconds from now.</summary>
         public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
         /// <summary>Keeps the root of obj's hierarchy when a scene is loaded.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
@@ -77,15 +72,6 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var found = new List<T>();
-            foreach (GameObject go in Engine.AllObjects(false))
-                foreach (Component c in go.components)
-                    if (c is T t) found.Add(t);
-            return found.ToArray();
-        }
     }
 
     public sealed class GameObject : Object
@@ -95,8 +81,6 @@ namespace UnityEngine
         internal bool isAsset;      // part of a loaded prefab: not in the scene, runs no script
         internal bool keepOnLoad;   // DontDestroyOnLoad
         readonly RectTransform m_Transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false, true) { }
 
@@ -126,9 +110,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        /// <summary>Obsolete in Unity; kept for old code: same as activeSelf / SetActive.</summary>
-        public bool active { get { return activeSelf; } set { SetActive(value); } }
 
         public void SetActive(bool value)
         {
@@ -192,17 +173,6 @@ namespace UnityEngine
             for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), includeInactive, found);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-            {
-                if (!t.owner.activeInHierarchy) continue;
-                T c = t.owner.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
         /// <summary>Calls methodName (no parameter, or one taking value) on every MonoBehaviour of this object.</summary>
         public void SendMessage(string methodName, object value = null)
         {
@@ -228,7 +198,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
@@ -273,7 +242,5 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return Engine.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

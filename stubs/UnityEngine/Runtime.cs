@@ -24,8 +24,6 @@ namespace UnityEngine
 
         /// <summary>The stand-in plays the Android build (the one with the Java bridge).</summary>
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static int targetFrameRate { get; set; }
 
         /// <summary>Saves PlayerPrefs and marks the player as quit (StandIn.HasQuit).</summary>
         public static void Quit()
@@ -42,8 +40,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Engine.now; } }
         public static float deltaTime { get { return StandIn.FrameTime; } }
-        public static float unscaledDeltaTime { get { return StandIn.FrameTime; } }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     /// <summary>A portrait phone screen (the game lays its pages out 1080 wide).</summary>
@@ -120,7 +116,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, "string", value); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -159,7 +154,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
     }
 
     public sealed class Camera : Behaviour { }
@@ -203,7 +197,6 @@ namespace UnityEngine
         public void Stop() { playing = false; paused = false; }
         public void Pause() { paused = true; }
         public void UnPause() { paused = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 
         void OnEnable() { if (m_PlayOnAwake && m_Clip != null) Play(); }
         void OnDisable() { Stop(); }
@@ -213,14 +206,12 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         internal Sprite(string name) { this.name = name; }
-        public Rect rect { get { return new Rect(0, 0, 0, 0); } }
     }
 
     /// <summary>A placeholder sound (any wav/mp3/ogg under Resources), named after its file.</summary>
     public sealed class AudioClip : Object
     {
         internal AudioClip(string name) { this.name = name; }
-        public float length { get { return 0f; } }
     }
 
     public sealed class TextAsset : Object
@@ -234,7 +225,6 @@ namespace UnityEngine
         }
 
         public string text { get { return new StreamReader(new MemoryStream(data), true).ReadToEnd(); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 }
