@@ -15,7 +15,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InCirc, OutCirc, InOutCirc }
+    public enum Ease { Unset, Linear, OutQuad, InOutQuad, OutCubic, InOutCubic, InOutCirc }
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum PathType { Linear, CatmullRom }
     public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
@@ -36,8 +36,6 @@ namespace DG.Tweening
         float elapsed;
         bool started;
         internal bool active = true;
-
-        public bool IsActive() { return active; }
 
         internal void Update(float dt)
         {
@@ -62,10 +60,8 @@ namespace DG.Tweening
             else apply(Easing.Apply(ease, fraction));
         }
 
-        internal void Complete()
+        void Complete()
         {
-            if (!active) return;
-            if (!started) { started = true; startup(); }
             Set(Math.Max(loops, 1) - 1, 1);
             active = false;
             if (onComplete != null) onComplete();
@@ -104,33 +100,18 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Kills every tween (completing them first if complete).</summary>
-        public static int KillAll(bool complete = false)
-        {
-            Tween[] all = tweens.ToArray();
-            foreach (Tween t in all) t.Kill(complete);
-            return all.Length;
-        }
     }
 
     static class Easing
     {
         internal static float Apply(Ease ease, float t)
         {
-            const double half = Math.PI / 2;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * half);
-                case Ease.OutSine: return (float)Math.Sin(t * half);
-                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1);
-                case Ease.InQuad: return t * t;
                 case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: { float u = t - 1; return u * u * u + 1; }
                 case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : (t - 1) * (2 * t - 2) * (2 * t - 2) + 1;
-                case Ease.InCirc: return -((float)Math.Sqrt(1 - t * t) - 1);
-                case Ease.OutCirc: { float u = t - 1; return (float)Math.Sqrt(1 - u * u); }
                 case Ease.InOutCirc: return t < 0.5f ? -0.5f * ((float)Math.Sqrt(1 - 4 * t * t) - 1) : 0.5f * ((float)Math.Sqrt(1 - (2 * t - 2) * (2 * t - 2)) + 1);
                 default: return -t * (t - 2); // OutQuad, DOTween's default
             }
@@ -142,13 +123,10 @@ namespace DG.Tweening
     {
         internal float delay;
         internal Ease ease = Ease.Unset;
-        internal int loops = 1;
-        internal LoopType loopType;
         internal TweenCallback onComplete;
 
         public TweenParams SetDelay(float delay) { this.delay = delay; return this; }
         public TweenParams SetEase(Ease ease, float? overshootOrAmplitude = null, float? period = null) { this.ease = ease; return this; }
-        public TweenParams SetLoops(int loops, LoopType? loopType = null) { this.loops = loops; if (loopType.HasValue) this.loopType = loopType.Value; return this; }
         public TweenParams OnComplete(TweenCallback action) { onComplete = action; return this; }
     }
 
@@ -160,25 +138,13 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; return t; }
 
-        /// <summary>Takes the delay, ease, loops and OnComplete of tweenParams as they are now.</summary>
+        /// <summary>Takes the delay, ease and OnComplete of tweenParams as they are now.</summary>
         public static T SetAs<T>(this T t, TweenParams tweenParams) where T : Tween
         {
             t.delay = tweenParams.delay;
             t.ease = tweenParams.ease == Ease.Unset ? Ease.OutQuad : tweenParams.ease;
-            t.SetLoops(tweenParams.loops, tweenParams.loopType);
             t.onComplete = tweenParams.onComplete;
             return t;
-        }
-    }
-
-    public static class TweenExtensions
-    {
-        /// <summary>Stops the tween; with complete, first sets its end value and calls OnComplete.</summary>
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || !t.active) return;
-            if (complete && t.loops > 0) t.Complete();
-            t.active = false;
         }
     }
 
