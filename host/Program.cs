@@ -66,7 +66,7 @@ static class Program
             {
                 case "quit": return -1;
                 case "screen": return 0;
-                case "tap": StandIn.Tap(words[1]); return 1;
+                case "tap": if (!StandIn.Tap(words[1])) Console.WriteLine("(nothing there takes a tap)"); return 1;
                 case "type":
                     {
                         string rest = line.Trim().Substring(4).TrimStart();
