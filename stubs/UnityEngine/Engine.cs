@@ -157,8 +157,8 @@ namespace UnityEngine
             }
             bool active = go.activeInHierarchy;
             if (!active) coroutines.RemoveAll(co => co.owner.owner == go);
-            foreach (Transform child in go.transform.children.ToArray())
-                if (child.parentTransform == go.transform) Refresh(child.owner);
+            foreach (Transform child in go.rectTransform.children.ToArray())
+                if (child.parentTransform == go.rectTransform) Refresh(child.owner);
         }
 
         // ---- frame loop
