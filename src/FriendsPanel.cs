@@ -62,7 +62,6 @@ public class FriendsPanel : GsUIForm
                 Singleton<GsGameData>.Instance.gamenet.sendSetAddFriendConf(isOn);
             }
         });
-        findResult.gameObject.SetActive(false);
         ShowPage(friendPage);
     }
 

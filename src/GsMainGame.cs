@@ -26,8 +26,6 @@ public class GsMainGame : MonoBehaviour
         GameObject bottom = Instantiate(Resources.Load("Prefabs/Main/bottom_panel")) as GameObject;
         bottom.name = "bottom_panel";
         bottom.transform.SetParent(GameObject.Find("bottomCanvas").transform, false);
-        // The mask covers the bar only while a battle is shown (GsBattle).
-        bottom.transform.Find("bottom_main/mask").gameObject.SetActive(false);
         for (int i = 0; i < tabButtons.Length; i++)
         {
             EventTriggerListener.Get(bottom.transform.Find("bottom_main/" + tabButtons[i]).gameObject).onClick = OnClickTab;
