@@ -6,8 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The create-player scene's script (on "GameObject"): loads the creation form under "Canvas",
 /// where PageView turns the three life pages, the random button draws a new face and the confirm
-/// button creates the character. Once the server has created it, the profile is loaded, which
-/// opens the main game.
+/// button creates the character. Once the server has created it, the starting gift is asked for
+/// and the profile is loaded, which opens the main game.
 /// </summary>
 public class GsCreatePlayer : MonoBehaviour
 {
@@ -61,8 +61,13 @@ public class GsCreatePlayer : MonoBehaviour
         Singleton<GsGameData>.Instance.gamenet.SendCreatePlayer(json.ToJson());
     }
 
+    /// <summary>
+    /// Asks for the starting gift of the chosen life, then loads the profile, whose reply opens
+    /// the main game.
+    /// </summary>
     public void onRecvCreatPlayer()
     {
+        Singleton<GsGameData>.Instance.gamenet.sendGetInitGift(life);
         Singleton<GsGameData>.Instance.gamenet.SendGetAllProperty();
     }
 }
