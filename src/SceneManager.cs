@@ -7,7 +7,6 @@ public class SceneManager : Singleton<SceneManager>
 {
     public enum SceneId
     {
-        GsLogo,
         GsLogin,
         GsCreatePlayer,
         GsMainGame,
