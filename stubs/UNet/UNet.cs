@@ -98,10 +98,12 @@ namespace UNet.Core
         static readonly object sync = new object();
         static TcpClient client;
 
-        // Test surface, not part of UNet.Core: bytes written to / read from the socket so far, and
-        // Reset(), which the test harness uses to wait until the network is quiet.
+        // Test surface, not part of UNet.Core: bytes written to / read from the socket so far, the
+        // connects still under way, and Reset(); the test harness uses them to wait until the
+        // network is quiet.
         public static long BytesSent;
         public static long BytesReceived;
+        public static int Connecting;
 
         public static bool Connected
         {
@@ -127,6 +129,7 @@ namespace UNet.Core
                     client.Close();
                 client = c;
             }
+            Interlocked.Increment(ref Connecting);
             var thread = new Thread(() => Run(c, host, port));
             thread.IsBackground = true;
             thread.Start();
@@ -164,6 +167,7 @@ namespace UNet.Core
             MsgCenter.Clear();
             Interlocked.Exchange(ref BytesSent, 0);
             Interlocked.Exchange(ref BytesReceived, 0);
+            Interlocked.Exchange(ref Connecting, 0);
         }
 
         // Connects, then reads frames until the socket fails or is closed. A socket that has been
@@ -177,9 +181,11 @@ namespace UNet.Core
             catch (Exception)
             {
                 PushIfCurrent(c, (short)MsgInfo.ConnectError, new byte[0]);
+                Interlocked.Decrement(ref Connecting);
                 return;
             }
             PushIfCurrent(c, (short)MsgInfo.ConnectSuccess, new byte[0]);
+            Interlocked.Decrement(ref Connecting);
             try
             {
                 var stream = c.GetStream();
