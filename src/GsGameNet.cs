@@ -237,7 +237,7 @@ public class GsGameNet
             MainPage main = Singleton<UIManager>.Instance.UIFormMap["shouye_panel"].GetComponent<MainPage>();
             main.updateCharge ();
             main.SetGoldText ();
-            main.vipLvText.text = (string)json ["vip"];
+            main.vipLvText.text = json ["vip"].ToString();
         }
         // The purchasable item list is fetched again after every top-up.
         sendGetpayitem ();

@@ -78,6 +78,7 @@ public class RechargePanel : GsUIForm {
             sliderText.text = Mathf.RoundToInt(slider.value * 100) + "%";
 
             //初始化VIP特权
+            privilegeLable.text = string.Empty;
             if (Singleton<GsGameData>.Instance.vipConfigCfgs[vipLevel].privilege != string.Empty)
             {
                 string[] list;
@@ -86,8 +87,6 @@ public class RechargePanel : GsUIForm {
                 list = Singleton<GsGameData>.Instance.vipConfigCfgs[vipLevel].privilege.Split(',');
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    // Lines are appended to the label's existing text, so calling this method
-                    // again adds the same list a second time.
                     privilegeLable.text += (i + 1) + "." + list[i] +"\n";
                 }
             }

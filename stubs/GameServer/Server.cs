@@ -67,7 +67,7 @@ namespace GameServer
     /// The server's own data (Data/server.json): the version getversion answers and what new
     /// players start with.
     /// </summary>
-    public class ServerData
+    public partial class ServerData
     {
         public string version;
         public Player newplayer;
