@@ -37,13 +37,15 @@ public sealed class Play : IDisposable
         get { return Singleton<GsGameData>.Instance; }
     }
 
+    public const string Lobby = "Canvas/container/shouye_panel";
+
     /// <summary>Logs in through the login form and runs until the lobby shows the player's name.</summary>
     public Play Login(string user = "hero", string password = "123456")
     {
         Type(LoginForm + "/account", user);
         Type(LoginForm + "/password", password);
         Tap(LoginForm + "/btn_login");
-        Until(() => StandIn.Find("Canvas/container/shouye_panel") != null && !string.IsNullOrEmpty(Data.GameProperty.GetStringValue("nickname")) && Quiet(), "the lobby");
+        Until(() => !string.IsNullOrEmpty(Text(Lobby + "/shouyeContainer/top_panel/PlayerName")) && Quiet(), "the lobby");
         return this;
     }
 
