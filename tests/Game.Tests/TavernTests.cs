@@ -28,14 +28,15 @@ public class TavernTests
         {
             play.Login();
             play.Tap(Lobby);
-            Assert.Equal("btn_recruit_1_" + Hero(play).recruits[0].id, RecruitButton(play, 1).name);
+            string name = RecruitButton(play, 1).name;
+            Assert.Equal("btn_recruit_1_" + Hero(play).recruits[0].id, name);
             Assert.Equal("人来人往，总有合客官心意的。", Play.Text(Tavern + "dialog/Text"));
 
             int first = Hero(play).recruits[0].id;
             play.Tap(Tavern + "btn_flush_0");
             play.Until(() => StandIn.Find(Tavern + "btn_flush_1") != null, "the free refresh");
             Assert.NotEqual(first, Hero(play).recruits[0].id);
-            Assert.Equal("btn_recruit_1_" + Hero(play).recruits[0].id, RecruitButton(play, 1).name);
+            play.Until(() => RecruitButton(play, 1).name == "btn_recruit_1_" + Hero(play).recruits[0].id, "the new candidates");
             Assert.Equal("元宝刷新", Play.Text(Tavern + "btn_flush_1/Text"));
             Assert.Equal("客官里边请，今日来了几位好汉。", Play.Text(Tavern + "dialog/Text"));
             Assert.Equal(500, Hero(play).acer);
