@@ -43,7 +43,7 @@ public class MilestonePanel : MonoBehaviour {
     {
         foreach (Transform child in panels)
         {
-            Destroy(child);
+            Destroy(child.gameObject);
             panels = null;
         }
     }
