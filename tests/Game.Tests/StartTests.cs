@@ -6,10 +6,10 @@ using Xunit;
 [Collection("Game")]
 public class StartTests
 {
-    const string Top = "Canvas/container/shouye_panel/shouyeContainer/top_panel/";
+    const string Top = Play.Lobby + "/shouyeContainer/top_panel/";
     const string Create = "Canvas/create_panel/";
 
-    /// <summary>Runs until MainPage has filled the lobby (Login returns once the form exists).</summary>
+    /// <summary>Runs until MainPage has filled the lobby and its newMessage reply is handled.</summary>
     static void Lobby(Play play)
     {
         play.Until(() => !string.IsNullOrEmpty(Play.Text(Top + "PlayerName")), "the lobby filled");
@@ -27,7 +27,6 @@ public class StartTests
             Assert.Equal("密码错误", Play.Data.errorCfgMap["10002"].msg);
 
             play.Login();
-            Lobby(play);
             Assert.Equal("萧逸风", Play.Text(Top + "PlayerName"));
             Assert.Equal("500", Play.Text(Top + "bg/goldText"));
             Assert.Equal("100000", Play.Text(Top + "bg/sliverText"));
@@ -107,8 +106,8 @@ public class StartTests
         {
             play.Login();
             Lobby(play);
-            Assert.NotNull(StandIn.Find("Canvas/container/shouye_panel/shouyeContainer/scrollView/content/btn_friend/new"));
-            Assert.Null(StandIn.Find("Canvas/container/shouye_panel/shouyeContainer/scrollView/btn_mail/new"));
+            Assert.NotNull(StandIn.Find(Play.Lobby + "/shouyeContainer/scrollView/content/btn_friend/new"));
+            Assert.Null(StandIn.Find(Play.Lobby + "/shouyeContainer/scrollView/btn_mail/new"));
             Assert.Empty(StandIn.Errors);
         }
     }
