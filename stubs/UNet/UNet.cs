@@ -98,7 +98,7 @@ namespace UNet.Core
         static readonly object sync = new object();
         static TcpClient client;
 
-        // Test surface, not part of UNet.Core: bytes written to / read from the socket so far, the
+        // Test surface, not part of UNet.Core: bytes written to / read from the socket (and queued) so far, the
         // connects still under way, and Reset(); the test harness uses them to wait until the
         // network is quiet.
         public static long BytesSent;
@@ -195,11 +195,11 @@ namespace UNet.Core
                     ReadFull(stream, head);
                     var frame = new byte[BinaryPrimitives.ReadInt32BigEndian(head)];
                     ReadFull(stream, frame);
-                    Interlocked.Add(ref BytesReceived, head.Length + frame.Length);
                     var code = BinaryPrimitives.ReadInt16BigEndian(frame);
                     var body = new byte[frame.Length - 2];
                     Array.Copy(frame, 2, body, 0, body.Length);
                     PushIfCurrent(c, code, body);
+                    Interlocked.Add(ref BytesReceived, head.Length + frame.Length);
                 }
             }
             catch (Exception)

@@ -62,6 +62,18 @@ public class StartTests
     }
 
     [Fact]
+    public void AccountWithoutPlayerGoesToCreatePlayer()
+    {
+        using (var play = new Play())
+        {
+            play.Type(Play.LoginForm + "/account", "fresh");
+            play.Type(Play.LoginForm + "/password", "123456");
+            play.Tap(Play.LoginForm + "/btn_login");
+            play.Until(() => StandIn.Find(Create + "nameInput") != null, "the create-player form");
+        }
+    }
+
+    [Fact]
     public void OtherClientVersionAsksForTheDownloadAndGoesNoFurther()
     {
         using (var play = new Play(server => server.Version = "2.0", false))
