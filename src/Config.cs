@@ -18,7 +18,7 @@ public class Config : Singleton<Config>
     /// <summary>
     /// Name per weapon type; 0 is bare hands.
     /// </summary>
-    public string[] WEAPONTYPE = new string[] { "拳掌", "剑", "刀", "枪", "棍", "扇", "暗器" };
+    public string[] WEAPONTYPE = new string[] { "拳掌", "刀", "剑", "棍", "枪", "扇", "暗器" };
 
     /// <summary>
     /// Name per battle effect type of the battle log (0 to 22).
