@@ -44,6 +44,13 @@ public class CharacterTests
         return server.World.FindAccount("hero").player;
     }
 
+    /// <summary>The names on the member cards of a list.</summary>
+    static string[] Names(string list)
+    {
+        return StandIn.Find(list).transform.Cast<Transform>().Where(row => row.gameObject.activeSelf)
+            .Select(row => row.Find("equip_name").GetComponent<UnityEngine.UI.Text>().text).ToArray();
+    }
+
     [Fact]
     public void SelectingAMemberShowsHisStatsEquipmentAndSkills()
     {
@@ -113,12 +120,6 @@ public class CharacterTests
             play.Until(() => Play.Text(Prop + "name_text") == "陈阿牛", "the new member's stats");
             Assert.Empty(StandIn.Errors);
         }
-    }
-
-    static string[] Names(string list)
-    {
-        return StandIn.Find(list).transform.Cast<Transform>().Where(row => row.gameObject.activeSelf)
-            .Select(row => row.Find("equip_name").GetComponent<UnityEngine.UI.Text>().text).ToArray();
     }
 
     [Fact]
