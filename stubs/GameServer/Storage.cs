@@ -9,7 +9,7 @@ namespace GameServer
 {
     public static class Storage
     {
-        public const int NoSilver = 10012;
+        public const int NoSilver = 10051;
         public const int SkillKnown = 10026;
 
         /// <summary>
