@@ -14,22 +14,13 @@ namespace GameServer
 
         /// <summary>
         /// The expansion card (property 260122), what extendedPackage spends and buyExtendcard buys
-        /// for 10 acer each; iron ore (260101), what dismantling gives back per quality step.
+        /// for 10 acer each; iron ore (260101) and strengthen stones (260125), what dismantling
+        /// gives back.
         /// </summary>
         private const int Card = 260122;
         private const int CardPrice = 10;
         private const int Ore = 260101;
         private const int Stone = 260125;
-
-        /// <summary>
-        /// The member field a pill's property raises, indexed as Config.danyaoName (1 is experience).
-        /// </summary>
-        private static readonly string[] PillStats =
-        {
-            null, "exp", "gengu_points", "shenfa_points", "neigong_points", "lidao_points", "hp", "mp", "min_attack",
-            "max_attack", "defense", "speed", "hit", "dodge", "crit", "critchance", "unload", "exert",
-            "attack_skill_rate", "defend_skill_rate",
-        };
 
         private static readonly Random Dice = new Random();
 
@@ -214,62 +205,51 @@ namespace GameServer
         }
 
         /// <summary>
-        /// {code, num, type, playerid}. Type 2 sells num of the item for its sellprice each
-        /// ({silver}). Type 1 uses num of a usable item: a gift pack gives its contents ({plist});
-        /// property 20 adds chivalry up to 200 ({property, propertyvalue}: the total); any other
-        /// property raises that stat of the member playerid ({property, propertyvalue}: per item
-        /// for experience, the client multiplies it; the total for the rest).
+        /// {code, num, type, playerid} from storage: type 2 sells num of the item for its sellprice
+        /// each ({silver}); type 1 uses num of a usable item (property table canused 1): a gift pack
+        /// gives its contents ({plist}), property 20 adds chivalry up to 200 ({property,
+        /// propertyvalue}: the total). Pills on a member (DanyaoPanel) are the character area's.
         /// </summary>
         [Action("reduceProperty")]
         public static JsonData ReduceProperty(Call call)
         {
             Player player = call.Player;
+            int code = call.Int("code");
             int num = call.Int("num");
             int type = call.Int("type");
-            Item item = player.items.Find(i => i.code == call.Int("code"));
+            Item item = player.items.Find(i => i.code == code);
             if (item == null || num < 1 || num > item.num || (type != 1 && type != 2)) throw new GameError(Errors.BadRequest);
-            JsonData row = call.Server.Tables.Row("property", "code", item.code);
+            JsonData row = call.Server.Tables.Row("property", "code", code);
             JsonData json = J.Obj();
             if (type == 2)
             {
                 json["silver"] = J.Int(row, "sellprice") * num;
                 player.silver += J.Int(row, "sellprice") * num;
-                Take(player, item, num);
-                return json;
             }
-            if (J.Int(row, "canused") != 1) throw new GameError(Errors.BadRequest);
-            int property = J.Int(row, "property");
-            int value = J.Int(row, "property_value");
-            if (row.ContainsKey("gift"))
+            else if (J.Int(row, "canused") != 1)
+            {
+                throw new GameError(Errors.BadRequest);
+            }
+            else if (row.ContainsKey("gift"))
             {
                 Gift gift = new Gift();
                 for (int i = 0; i < row["gift"].Count; i++)
                 {
                     gift.plist.Add(new Item { code = (int)row["gift"][i]["code"], num = (int)row["gift"][i]["num"] * num });
                 }
-                Take(player, item, num);
                 json["plist"] = Rules.Give(call, player, gift);
-                return json;
             }
-            json["property"] = property;
-            json["propertyvalue"] = property == 1 ? value : value * num;
-            if (property == 20)
+            else if (J.Int(row, "property") == 20)
             {
-                player.chivalrous = Math.Min(200, player.chivalrous + value * num);
-                Take(player, item, num);
-                return json;
+                json["property"] = 20;
+                json["propertyvalue"] = J.Int(row, "property_value") * num;
+                player.chivalrous = Math.Min(200, player.chivalrous + J.Int(row, "property_value") * num);
             }
-            Member member = player.FindMember(call.Int("playerid"));
-            if (member == null || property < 1 || property >= PillStats.Length) throw new GameError(Errors.BadRequest);
+            else
+            {
+                throw new GameError(Errors.BadRequest);
+            }
             Take(player, item, num);
-            System.Reflection.FieldInfo field = typeof(Member).GetField(PillStats[property]);
-            field.SetValue(member, (int)field.GetValue(member) + value * num);
-            member.userdanyaonum += num;
-            while (member.levelexp > 0 && member.exp >= member.levelexp)
-            {
-                member.exp -= member.levelexp;
-                member.level++;
-            }
             return json;
         }
 
