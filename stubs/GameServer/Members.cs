@@ -188,10 +188,9 @@ namespace GameServer
         /// <summary>
         /// Using items (type 1) on a member: here the pills (item type 4), experience (property 1)
         /// or a lasting attribute (2 根骨, 3 身法, 4 内功, 5 力道), property_value each; a member takes
-        /// at most reincarnation*200+100 pills.
+        /// at most reincarnation*200+100 pills. Storage's reduceProperty hands pills on to here.
         /// </summary>
-        [Action("reduceProperty")]
-        public static JsonData ReduceProperty(Call call)
+        public static JsonData UsePill(Call call)
         {
             Player player = call.Player;
             int code = call.Int("code");
