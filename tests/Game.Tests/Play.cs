@@ -46,6 +46,7 @@ public sealed class Play : IDisposable
         Type(LoginForm + "/password", password);
         Tap(LoginForm + "/btn_login");
         Until(() => !string.IsNullOrEmpty(Text(Lobby + "/shouyeContainer/top_panel/PlayerName")) && Quiet(), "the lobby");
+        Frame();
         return this;
     }
 
@@ -73,10 +74,17 @@ public sealed class Play : IDisposable
         for (float t = 0; t < seconds; t += StandIn.FrameTime) Frame();
     }
 
-    /// <summary>Taps an object once it shows, then runs a frame so what the tap destroys or loads happens.</summary>
+    /// <summary>
+    /// Taps an object once it shows and its scripts have started (one frame after it shows), then
+    /// runs a frame so what the tap destroys or loads happens.
+    /// </summary>
     public void Tap(string path)
     {
-        Until(() => StandIn.Find(path) != null, path);
+        if (StandIn.Find(path) == null)
+        {
+            Until(() => StandIn.Find(path) != null, path);
+            Frame();
+        }
         StandIn.Tap(path);
         Frame();
     }
