@@ -5,14 +5,6 @@ using LitJson;
 
 namespace GameServer
 {
-    public partial class World
-    {
-        /// <summary>
-        /// The server's dice (crafting); a test may put a seeded one in its place.
-        /// </summary>
-        public System.Random Random = new System.Random();
-    }
-
     public static class Artisan
     {
         public const int Failed = 10017;
@@ -34,12 +26,12 @@ namespace GameServer
                 if (Count(player, list[i]) < J.Int(list[i], "num")) throw new GameError(Errors.BadRequest);
             }
             int silver = J.Int(row, "silver");
-            if (player.silver < silver) throw new GameError(Errors.BadRequest);
+            if (player.silver < silver) throw new GameError(Members.NoSilver);
 
             player.silver -= silver;
             for (int i = 0; i < list.Count; i++) Take(player, list[i]);
             JsonData json = J.Obj();
-            if (call.World.Random.Next(100000) >= J.Int(row, "rate"))
+            if (call.World.random.Next(100000) >= J.Int(row, "rate"))
             {
                 call.Code = Failed;
                 return json;

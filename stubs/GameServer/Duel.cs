@@ -117,7 +117,7 @@ namespace GameServer
             List<Fighter> fighters = Battle.Lineup(call.Server, p, 0, 1);
             int mine = fighters.Count;
             fighters.AddRange(Battle.Lineup(call.Server, other, 1, mine + 1));
-            BattleLog log = BattleLog.Fight(fighters, call.World.Random);
+            BattleLog log = BattleLog.Fight(fighters, call.World.random);
             JsonData term = J.Arr();
             foreach (Fighter f in fighters) term.Add(Term(f, f.side == 0 ? p : other));
 

@@ -40,7 +40,7 @@ public class ArtisanTests
     [Fact]
     public void MouldMakesItsEquipmentFromTheMaterials()
     {
-        using (var play = new Play(server => server.World.Random = new Roll(79999)))
+        using (var play = new Play(server => server.World.random = new Roll(79999)))
         {
             play.Login();
             play.Tap(Lobby);
@@ -72,7 +72,7 @@ public class ArtisanTests
     [Fact]
     public void FailedCraftStillTakesSilverAndMaterials()
     {
-        using (var play = new Play(server => server.World.Random = new Roll(80000)))
+        using (var play = new Play(server => server.World.random = new Roll(80000)))
         {
             play.Login();
             play.Tap(Lobby);

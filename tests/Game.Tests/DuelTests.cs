@@ -55,7 +55,7 @@ public class DuelTests
     [Fact]
     public void ChallengeIsFoughtAndReplayed()
     {
-        using (var play = new Play(server => server.World.Random = new System.Random(1)))
+        using (var play = new Play(server => server.World.random = new System.Random(1)))
         {
             play.Login();
             Open(play);
