@@ -41,6 +41,9 @@ namespace GameServer
             throw new GameError(Errors.BadRequest);
         }
 
+        /// <summary>
+        /// The activities, for a player in the game (call.Player answers 10005/10006 otherwise).
+        /// </summary>
         private static JsonData Activities(Call call)
         {
             Player player = call.Player;
