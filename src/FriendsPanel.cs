@@ -88,20 +88,10 @@ public class FriendsPanel : GsUIForm
         }
     }
 
-    /// <summary>
-    /// Requests already cached are shown at once; an empty cache asks the server.
-    /// </summary>
     private void OnClickApplyTab(GameObject go)
     {
         ShowPage(applyPage);
-        if (Singleton<GsGameData>.Instance.applyFriendMap.Count > 0)
-        {
-            onRecvApplyFriends();
-        }
-        else
-        {
-            Singleton<GsGameData>.Instance.gamenet.sendMyFriendlistForwait();
-        }
+        Singleton<GsGameData>.Instance.gamenet.sendMyFriendlistForwait();
     }
 
     private void OnClickFindTab(GameObject go)

@@ -3505,7 +3505,7 @@ public class GsGameNet
 		if (code != 0) {
 			return;
 		}
-		Singleton<GsGameData>.Instance.friendMap.Clear ();
+		Singleton<GsGameData>.Instance.applyFriendMap.Clear ();
 		for (int i = 0; i < json ["list"].Count; i++) {
 			zFriend friend = LitJson.JsonMapper.ToObject <zFriend>(json ["list"] [i].ToJson ());
 			Singleton<GsGameData>.Instance.applyFriendMap.Add (friend.id, friend);
