@@ -194,52 +194,6 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Another player's member's worn equipment and skills (the player's own members too):
-        /// elist of EQUIP, slist of skills with skilltype 1 (learned) or 2 (self-created, the main
-        /// member's).
-        /// </summary>
-        [Action("getMemberEquip")]
-        public static JsonData GetMemberEquip(Call call)
-        {
-            Player player = call.Player;
-            int id = call.Int("playerid");
-            Account account = call.World.accounts.Find(a => a.player != null && a.player.FindMember(id) != null);
-            if (account == null) throw new GameError(Errors.BadRequest);
-            Player owner = account.player;
-            Member member = owner.FindMember(id);
-            JsonData elist = J.Arr();
-            foreach (Equip equip in owner.equips)
-            {
-                if (equip.member == id) elist.Add(Rules.EquipJson(call.Server, equip));
-            }
-            JsonData slist = J.Arr();
-            foreach (Skill skill in member.skills)
-            {
-                JsonData s = Rules.SkillJson(skill);
-                s["skilltype"] = 1;
-                slist.Add(s);
-            }
-            if (id == owner.playerid)
-            {
-                foreach (ZcSkill skill in owner.zcskills)
-                {
-                    JsonData s = Rules.SkillJson(skill);
-                    s["skilltype"] = 2;
-                    s["name"] = skill.name;
-                    s["attack_range"] = skill.attack_range;
-                    s["attack_num"] = skill.attack_num;
-                    s["player_id"] = owner.uid;
-                    s["state"] = skill.state;
-                    slist.Add(s);
-                }
-            }
-            JsonData json = J.Obj();
-            json["elist"] = elist;
-            json["slist"] = slist;
-            return json;
-        }
-
-        /// <summary>
         /// zFriend: getState 1 while the friend's gift waits to be collected, sendState 1 once
         /// today's gift to him is given; diyface comma-joined.
         /// </summary>
