@@ -98,7 +98,7 @@ namespace UNet.Core
         static readonly object sync = new object();
         static TcpClient client;
 
-        // Test surface, not part of UNet.Core: bytes written to / read from the socket so far, the
+        // Test surface, not part of UNet.Core: bytes written to / read from the socket (and queued) so far, the
         // connects still under way, and Reset(); the test harness uses them to wait until the
         // network is quiet.
         public static long BytesSent;
