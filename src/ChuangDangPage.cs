@@ -844,6 +844,7 @@ public class ChuangDangPage : GsUIForm
         Singleton<GsGameData>.Instance.gamenet.SendGetProfit();
         this.jianghu.gameObject.SetActive(true);
         this.btnJianghu.gameObject.SetActive(false);
+        this.jianghu.onClick.RemoveAllListeners();
         this.jianghu.onClick.AddListener(OnGetJianghuShouyi);
 
     }

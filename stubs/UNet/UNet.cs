@@ -195,11 +195,12 @@ namespace UNet.Core
                     ReadFull(stream, head);
                     var frame = new byte[BinaryPrimitives.ReadInt32BigEndian(head)];
                     ReadFull(stream, frame);
-                    Interlocked.Add(ref BytesReceived, head.Length + frame.Length);
                     var code = BinaryPrimitives.ReadInt16BigEndian(frame);
                     var body = new byte[frame.Length - 2];
                     Array.Copy(frame, 2, body, 0, body.Length);
                     PushIfCurrent(c, code, body);
+                    // counted once queued, so a quiet network means every reply is there to handle
+                    Interlocked.Add(ref BytesReceived, head.Length + frame.Length);
                 }
             }
             catch (Exception)

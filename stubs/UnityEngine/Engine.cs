@@ -495,7 +495,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject root in roots.ToArray()) Run(() => DestroyNow(root));
+            // objects made while destroying (a singleton asked for in an OnDisable) go too
+            for (int pass = 0; pass < 10 && roots.Count > 0; pass++)
+                foreach (GameObject root in roots.ToArray()) Run(() => DestroyNow(root));
             roots.Clear();
             pendingDestroys.Clear();
             coroutines.Clear();
