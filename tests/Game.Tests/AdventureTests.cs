@@ -114,6 +114,9 @@ public class AdventureTests
             string[] log = Lines(Bottom + "log_panel/log_scrollView/layoutGroup");
             Assert.Contains(log, line => line.Contains("使用了普通攻击对"));
             Assert.Contains("<color=green>你获的了胜利</color>", log);
+            play.Tap(Battle + "btnClose");
+            Assert.Null(StandIn.Find(Battle));
+            Assert.Null(StandIn.Find("bottomCanvas/bottom_panel/bottom_main/mask"));
             Assert.Empty(StandIn.Errors);
 
             // Two more wins pass the barrier: the next one opens.
@@ -125,6 +128,34 @@ public class AdventureTests
             Assert.Equal(10004, Play.Data.GameProperty.GetIntValue("maxwarcode"));
             Assert.Equal(10004, hero.maxwarcode);
             Assert.Equal("0/3", Play.Text(Map + "2/ins_10004/instance_count/count_text"));
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChapterIsClearedByItsLastBarrier()
+    {
+        using (var play = Open(hero =>
+        {
+            hero.maxwarcode = hero.lastwarcode = 10006;
+            hero.pass_num = 2;
+            hero.stat = new Stat { type1num = 3, type2num = 1, type3num = 1, groupid = 1 };
+        }))
+        {
+            Assert.NotNull(StandIn.Find(Map + "2/lock/lock"));
+            int bag = Play.Data.equipData.Count;
+            play.Tap(Map + "2/ins_10006");
+            play.Until(() => Fight.isOver, "the battle's end", 300);
+            Player hero = Player(play);
+            Assert.Equal(10007, Play.Data.GameProperty.GetIntValue("maxwarcode"));
+            Assert.Equal(10007, hero.maxwarcode);
+            Assert.Equal(2, hero.stat.groupid);
+            Assert.Null(StandIn.Find(Map + "2/lock/lock"));
+            Assert.NotNull(StandIn.Find(Map + "2/lock/unlock/saodang_1"));
+            Assert.Equal("0/3", Play.Text(Map + "3/ins_10007/instance_count/count_text"));
+            Equip piece = hero.equips.Last();
+            Assert.Equal(bag + 1, Play.Data.equipData.Count);
+            Assert.Equal(piece.code, Play.Data.equipData[piece.id].code);
             Assert.Empty(StandIn.Errors);
         }
     }
