@@ -98,7 +98,7 @@ namespace UNet.Core
         static readonly object sync = new object();
         static TcpClient client;
 
-        // Test surface, not part of UNet.Core: bytes written to / read from the socket so far, the
+        // Test surface, not part of UNet.Core: bytes written to / read from the socket (and queued) so far, the
         // connects still under way, and Reset(); the test harness uses them to wait until the
         // network is quiet.
         public static long BytesSent;
@@ -199,7 +199,6 @@ namespace UNet.Core
                     var body = new byte[frame.Length - 2];
                     Array.Copy(frame, 2, body, 0, body.Length);
                     PushIfCurrent(c, code, body);
-                    // counted once queued, so a quiet network means every reply is there to handle
                     Interlocked.Add(ref BytesReceived, head.Length + frame.Length);
                 }
             }
