@@ -194,8 +194,6 @@ namespace GameServer
         /// </summary>
         public const int ProfitHours = 8;
 
-        public static readonly Random Random = new Random();
-
         /// <summary>
         /// The stats a fighter takes from a member (with its equipment) or an enemy row (0 where
         /// the row has none).
@@ -302,7 +300,7 @@ namespace GameServer
                 term.Add(Term(f, "conf_enemy"));
             }
 
-            BattleLog log = BattleLog.Fight(fighters, Random);
+            BattleLog log = BattleLog.Fight(fighters, call.World.random);
             JsonData warlog = J.Obj();
             JsonData expinfo = J.Arr();
             int exp = log.Won ? level * 10 : 0;
@@ -464,12 +462,12 @@ namespace GameServer
                     silver += J.Int(enemy, "level") * 20;
                     if (J.Int(enemy, "type") == 3)
                     {
-                        JsonData piece = Pick(tables.Rows("equipment"), r => J.Int(r, "quality_id") <= J.Int(barrier, "groupid"));
+                        JsonData piece = Pick(call.World.random, tables.Rows("equipment"), r => J.Int(r, "quality_id") <= J.Int(barrier, "groupid"));
                         if (piece != null) drops.Add(new Equip { id = call.World.NextId(), code = J.Int(piece, "code") });
                     }
-                    if (J.Int(enemy, "type") == 2 && Random.Next(2) == 0)
+                    if (J.Int(enemy, "type") == 2 && call.World.random.Next(2) == 0)
                     {
-                        JsonData prop = Pick(tables.Rows("property"), r => J.Int(r, "type") == 1);
+                        JsonData prop = Pick(call.World.random, tables.Rows("property"), r => J.Int(r, "type") == 1);
                         if (prop == null) continue;
                         p.AddItem(call.World, J.Int(prop, "code"), 1);
                         JsonData q = J.Obj();
@@ -493,14 +491,14 @@ namespace GameServer
             return silver;
         }
 
-        private static JsonData Pick(JsonData rows, Predicate<JsonData> match)
+        private static JsonData Pick(Random random, JsonData rows, Predicate<JsonData> match)
         {
             List<JsonData> found = new List<JsonData>();
             for (int i = 0; i < rows.Count; i++)
             {
                 if (match(rows[i])) found.Add(rows[i]);
             }
-            return found.Count == 0 ? null : found[Random.Next(found.Count)];
+            return found.Count == 0 ? null : found[random.Next(found.Count)];
         }
 
         /// <summary>
