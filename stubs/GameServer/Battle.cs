@@ -360,6 +360,15 @@ namespace GameServer
         }
 
         /// <summary>
+        /// Whole hours of earnings waiting since the last collection, at most ProfitHours
+        /// (getAllProperty's cangetprofit is 1 while some wait).
+        /// </summary>
+        public static int ProfitHoursDue(Player p)
+        {
+            return (int)Math.Min(ProfitHours, (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - p.profittime) / 3600);
+        }
+
+        /// <summary>
         /// Jianghu earnings: per whole hour since the last collection (at most ProfitHours), 100
         /// silver and 10 exp to each member a group reached. Within the hour the reply has no
         /// warlog (the client says to try later).
@@ -368,12 +377,10 @@ namespace GameServer
         public static JsonData GetProfit(Call call)
         {
             Player p = call.Player;
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            int hours = (int)Math.Min(ProfitHours, (now - p.profittime) / 3600);
+            int hours = ProfitHoursDue(p);
             JsonData json = J.Obj();
             if (hours < 1) return json;
-            p.profittime = now;
-            p.cangetprofit = 0;
+            p.profittime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             int group = Group(call.Server, p.maxwarcode);
             int exp = hours * 10 * group;
             JsonData warlog = J.Obj();

@@ -227,7 +227,7 @@ namespace GameServer
             user["formation"] = J.Ints(p.formation);
             JsonData json = J.Obj();
             json["user"] = user;
-            json["cangetprofit"] = p.cangetprofit;
+            json["cangetprofit"] = Battle.ProfitHoursDue(p) > 0 ? 1 : 0;
             return json;
         }
 

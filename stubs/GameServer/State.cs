@@ -92,7 +92,6 @@ namespace GameServer
         public int chivalrous;
         public int prestige;
         public int onetimeticketcode;
-        public int cangetprofit;
         public int maxwarcode;
         public int lastwarcode;
         public int pass_num;
