@@ -216,4 +216,24 @@ public class FriendsTests
             Assert.Empty(StandIn.Errors);
         }
     }
+
+    [Fact]
+    public void ARequestIsRefusedByAPlayerWhoTakesNoneAndByAFriend()
+    {
+        using (var play = OpenFriends(server => server.World.FindAccount("rival").player.canaddfriend = 1))
+        {
+            play.Tap(Panel + "tabs/btn_find");
+            play.Type(Panel + "findPage/keyInput", "柳青云");
+            play.Tap(Panel + "findPage/btn_search");
+            play.Tap(Panel + "findPage/result/btn_add");
+            Assert.True(Play.Shows("对方不接受好友申请"));
+            Assert.Empty(Seeded(play, "rival").friendwait);
+
+            play.Type(Panel + "findPage/keyInput", "苏晚晴");
+            play.Tap(Panel + "findPage/btn_search");
+            play.Tap(Panel + "findPage/result/btn_add");
+            Assert.True(Play.Shows("你们已经是好友了"));
+            Assert.Empty(Seeded(play, "friend").friendwait);
+        }
+    }
 }
