@@ -94,7 +94,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// {friend: nickname}: the request waits in that player's friendwait until answered.
+        /// {friend: nickname}: the request waits in that player's friendwait until answered
+        /// (Friends.Ask: unless he refuses requests or they are friends already).
         /// </summary>
         [Action("addfriend")]
         public static JsonData AddFriend(Call call)
@@ -102,8 +103,7 @@ namespace GameServer
             Player p = call.Player;
             Player other = call.World.FindPlayerByName(call.Str("friend"));
             if (other == null) throw new GameError(Errors.NoSuchPlayer);
-            if (other == p) throw new GameError(Errors.BadRequest);
-            if (!other.friendwait.Contains(p.uid)) other.friendwait.Add(p.uid);
+            Friends.Ask(p, other);
             return J.Obj();
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: gift codes (protocol.md exchange). The codes are the server's
 // own data (Data/server.json cdkeys); each account may redeem a code once, and the reward comes as
-// a system mail whose attachment the player collects from the mailbox.
+// a system mail (Mails.Send) whose attachment the player collects from the mailbox.
 using System.Collections.Generic;
 using LitJson;
 
@@ -43,18 +43,7 @@ namespace GameServer
             if (key == null) throw new GameError(NoCdKey);
             if (player.cdkeys.Contains(code)) throw new GameError(CdKeyUsed);
             player.cdkeys.Add(code);
-            JsonData mail = J.Obj();
-            mail["msgid"] = call.World.NextId();
-            mail["msg"] = key.msg;
-            mail["createtime"] = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            mail["nickname"] = string.Empty;
-            mail["hasget"] = 0;
-            mail["astatus"] = 0;
-            mail["attach"] = key.attach;
-            mail["msgtype"] = 0;
-            JsonData json = J.Obj();
-            json["mail"] = mail;
-            call.Server.Push(player, "getmail", json);
+            Mails.Send(call.Server, player, 0, string.Empty, key.msg, key.attach);
             return J.Obj();
         }
     }
