@@ -63,6 +63,7 @@ public class SettingsTests
             play.Until(() => Play.Shows("注意查收邮件"), "the answer");
             Assert.Contains(Play.Data.mailData.Values, m => m.attach == "a:100,s:5000" && m.msgtype == 0);
             Assert.Equal(1, Play.Data.NewMessageFlag.GetIntValue("newMail"));
+            Assert.Contains(play.Server.World.FindAccount("hero").player.mails, m => m.attach == "a:100,s:5000" && m.hasget == 0);
             Assert.Empty(StandIn.Errors);
         }
     }
