@@ -117,10 +117,9 @@ public class FriendsTests
         {
             play.Tap(Panel + "tabs/btn_apply");
             play.Tap(Request + "btn_agree");
-            play.Until(() => Play.Data.friendMap.Count == 2, "the new friend");
+            play.Until(() => Play.Data.friendMap.Count == 2 && !Active(Panel + "tabs/btn_apply/new"), "the new friend and the badge off");
             Assert.Empty(Play.Data.applyFriendMap);
             Assert.False(Active(Request + "name"));
-            Assert.False(Active(Panel + "tabs/btn_apply/new"));
             Assert.Contains(Seeded(play, "rival").friends, f => f.uid == 1001);
 
             play.Tap(Panel + "tabs/btn_friend");
