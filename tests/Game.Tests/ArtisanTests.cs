@@ -25,11 +25,6 @@ public class ArtisanTests
         }
     }
 
-    static Player Hero(Play play)
-    {
-        return play.Server.World.FindAccount("hero").player;
-    }
-
     /// <summary>Loads the mould, once the animations let the mould slot be tapped.</summary>
     static void LoadMould(Play play, int code)
     {
@@ -60,10 +55,10 @@ public class ArtisanTests
             Assert.Equal("95000", Play.Text("Canvas/container/shouye_panel/shouyeContainer/top_panel/bg/sliverText"));
             Assert.Equal(pieces + 1, Play.Data.equipmentList.Count);
             Assert.Equal(110102, Play.Data.equipmentList[pieces].code);
-            Assert.Equal(95000, Hero(play).silver);
-            Assert.Equal(1, Hero(play).items.Find(i => i.code == 260101).num);
-            Assert.Null(Hero(play).equips.Find(e => e.code == 110101 && e.member == 0));
-            Assert.NotNull(Hero(play).equips.Find(e => e.code == 110102 && e.id == Play.Data.equipmentList[pieces].id));
+            Assert.Equal(95000, play.Seeded().silver);
+            Assert.Equal(1, play.Seeded().items.Find(i => i.code == 260101).num);
+            Assert.Null(play.Seeded().equips.Find(e => e.code == 110101 && e.member == 0));
+            Assert.NotNull(play.Seeded().equips.Find(e => e.code == 110102 && e.id == Play.Data.equipmentList[pieces].id));
             play.Until(() => Play.Data.propList.Exists(p => p.code == 260101 && p.num == 1), "the bag refreshed");
             Assert.Empty(StandIn.Errors);
         }
@@ -83,9 +78,9 @@ public class ArtisanTests
             Assert.False(Play.Data.isSuccessSynth);
             Assert.Equal(95000, Play.Data.GameProperty.GetIntValue("silver"));
             Assert.Equal(pieces, Play.Data.equipmentList.Count);
-            Assert.Equal(95000, Hero(play).silver);
-            Assert.Equal(1, Hero(play).items.Find(i => i.code == 260101).num);
-            Assert.Equal(1, Hero(play).equips.FindAll(e => e.code == 110102).Count);
+            Assert.Equal(95000, play.Seeded().silver);
+            Assert.Equal(1, play.Seeded().items.Find(i => i.code == 260101).num);
+            Assert.Equal(1, play.Seeded().equips.FindAll(e => e.code == 110102).Count);
 
             // the panel unlocks: the mould can be loaded again, its materials now short
             LoadMould(play, 260201);
@@ -118,8 +113,8 @@ public class ArtisanTests
             play.Tap(Making + "btnManufacture");
             Assert.True(Play.Shows("银两不足"));
             play.Wait(6);
-            Assert.Equal(500, Hero(play).silver);
-            Assert.Equal(5, Hero(play).items.Find(i => i.code == 260103).num);
+            Assert.Equal(500, play.Seeded().silver);
+            Assert.Equal(5, play.Seeded().items.Find(i => i.code == 260103).num);
         }
     }
 }

@@ -30,18 +30,13 @@ public class CharacterTests
     {
         var play = new Play(server =>
         {
-            if (seed != null) seed(Hero(server));
+            if (seed != null) seed(Play.Seeded(server));
             if (dice != null) server.World.random = dice;
         });
         play.Login();
         play.Tap("bottomCanvas/bottom_panel/bottom_main/btn_juese");
         play.Until(() => StandIn.Find(Slots + "item_1/equip_101_1") != null, "the main member's equipment");
         return play;
-    }
-
-    static Player Hero(Server server)
-    {
-        return server.World.FindAccount("hero").player;
     }
 
     /// <summary>The names on the member cards of a list.</summary>
@@ -87,7 +82,7 @@ public class CharacterTests
             play.Tap(Forms + "changePanel/top/member_item_panel/member_exist_item(Clone)/btnDown_102_2");
             play.Until(() => Play.Data.memberMap[102].place == 0, "the withdrawal");
             Assert.Null(StandIn.Find(Tab + "playerPanel/ProMember_1/headItem"));
-            Assert.Equal(0, Hero(play.Server).FindMember(102).place);
+            Assert.Equal(0, play.Seeded().FindMember(102).place);
             play.Tap(Forms + "changePanel/bt_close");
 
             play.Tap(Tab + "playerPanel/ProMember_1/headshadow_2");
@@ -96,7 +91,7 @@ public class CharacterTests
             play.Tap(Forms + "changePanel/bottom/scrollView/content/member_item(Clone)/btnUp_106_2");
             play.Until(() => StandIn.Find(Tab + "playerPanel/ProMember_1/headItem/head(Clone)_2_106") != null, "the reserve's head in slot 2");
             Assert.Equal(2, Play.Data.memberMap[106].place);
-            Assert.Equal(2, Hero(play.Server).FindMember(106).place);
+            Assert.Equal(2, play.Seeded().FindMember(106).place);
             Assert.Equal("方小鱼", Play.Text(Forms + "changePanel/top/member_item_panel/member_exist_item(Clone)/equip_name"));
             Assert.Equal(new[] { "铁无心", "陈阿牛" }, Names(Forms + "changePanel/bottom/scrollView/content"));
             Assert.Empty(StandIn.Errors);
@@ -113,8 +108,8 @@ public class CharacterTests
             play.Tap(Forms + "changePanel/bottom/scrollView/content/member_item(Clone)/btnUp_107_2");
             play.Until(() => StandIn.Find(Tab + "playerPanel/ProMember_1/headItem/head(Clone)_2_107") != null, "the reserve's head in slot 2");
             Assert.Equal(0, Play.Data.memberMap[102].place);
-            Assert.Equal(0, Hero(play.Server).FindMember(102).place);
-            Assert.Equal(2, Hero(play.Server).FindMember(107).place);
+            Assert.Equal(0, play.Seeded().FindMember(102).place);
+            Assert.Equal(2, play.Seeded().FindMember(107).place);
             Assert.Equal("陈阿牛", Play.Text(Forms + "changePanel/top/member_item_panel/member_exist_item(Clone)/equip_name"));
             Assert.Equal(new[] { "方小鱼", "铁无心" }, Names(Forms + "changePanel/bottom/scrollView/content"));
             play.Until(() => Play.Text(Prop + "name_text") == "陈阿牛", "the new member's stats");
@@ -133,11 +128,11 @@ public class CharacterTests
             play.Frame();
             Assert.Equal("萧逸风", Play.Text(Forms + "formationPanel/formation/drag_2/head(Clone)/name"));
             Assert.Equal(new[] { 0, 1, 2, 0, 3, 4, 0, 5, 0, 0 }, Play.Data.myFormation);
-            Assert.Equal(new[] { 1, 0, 2, 0, 3, 4, 0, 5, 0, 0 }, Hero(play.Server).formation);
+            Assert.Equal(new[] { 1, 0, 2, 0, 3, 4, 0, 5, 0, 0 }, play.Seeded().formation);
             play.Tap(Forms + "formationPanel/btnClose");
             play.Frame();
             Assert.Null(StandIn.Find(Forms + "formationPanel"));
-            Assert.Equal(new[] { 0, 1, 2, 0, 3, 4, 0, 5, 0, 0 }, Hero(play.Server).formation);
+            Assert.Equal(new[] { 0, 1, 2, 0, 3, 4, 0, 5, 0, 0 }, play.Seeded().formation);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -158,7 +153,7 @@ public class CharacterTests
             Assert.Null(StandIn.Find(Forms + "equipSelectPanel/bottom/scrollView/content/equipItem_207"));
             Assert.Equal(207, Play.Data.memberMap[101].equipMap[3].id);
             Assert.DoesNotContain(Play.Data.equipmentList, e => e.id == 207);
-            Assert.Equal(101, Hero(play.Server).equips.Find(e => e.id == 207).member);
+            Assert.Equal(101, play.Seeded().equips.Find(e => e.id == 207).member);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -176,8 +171,8 @@ public class CharacterTests
             Assert.Equal("<color=#FF9600>铁骨扇</color>", Play.Text(Forms + "equipSelectPanel/top/equip_item_panel/equip_exist_item(Clone)/equip_name"));
             Assert.Contains(Play.Data.equipmentList, e => e.id == 201);
             Assert.NotNull(StandIn.Find(Forms + "equipSelectPanel/bottom/scrollView/content/equipItem_201"));
-            Assert.Equal(0, Hero(play.Server).equips.Find(e => e.id == 201).member);
-            Assert.Equal(101, Hero(play.Server).equips.Find(e => e.id == 206).member);
+            Assert.Equal(0, play.Seeded().equips.Find(e => e.id == 201).member);
+            Assert.Equal(101, play.Seeded().equips.Find(e => e.id == 206).member);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -194,7 +189,7 @@ public class CharacterTests
             Assert.Null(StandIn.Find(Slots + "item_4/equip_101_4"));
             Assert.False(Play.Data.memberMap[101].equipMap.ContainsKey(4));
             Assert.Contains(Play.Data.equipmentList, e => e.id == 202);
-            Assert.Equal(0, Hero(play.Server).equips.Find(e => e.id == 202).member);
+            Assert.Equal(0, play.Seeded().equips.Find(e => e.id == 202).member);
             play.Until(() => Play.Text(Prop + "hp/val_text") == "1200", "the hp without the coat");
             Assert.Empty(StandIn.Errors);
         }
@@ -210,7 +205,7 @@ public class CharacterTests
             var worn = Play.Data.memberMap[101].equipMap;
             Assert.Equal(new[] { 206, 210, 207, 208, 209, 213, 212 }, new[] { 1, 2, 3, 4, 5, 6, 9 }.Select(pos => worn[pos].id));
             Assert.Equal(new[] { 201, 202, 204, 205, 211 }, Play.Data.equipmentList.Select(e => e.id).OrderBy(id => id));
-            Assert.Equal(Hero(play.Server).equips.Where(e => e.member == 101).Select(e => e.id).OrderBy(id => id), worn.Values.Select(e => e.id).OrderBy(id => id));
+            Assert.Equal(play.Seeded().equips.Where(e => e.member == 101).Select(e => e.id).OrderBy(id => id), worn.Values.Select(e => e.id).OrderBy(id => id));
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -224,12 +219,12 @@ public class CharacterTests
             play.Tap(Forms + "equipmentDetailsPanel/equipment_panel/iconPanel/IconItem(Clone)_1_201");
             play.Until(() => Play.Shows("操作成功！"), "the lock's answer");
             Assert.Equal(1, Play.Data.memberMap[101].equipMap[1].locked);
-            Assert.Equal(1, Hero(play.Server).equips.Find(e => e.id == 201).locked);
+            Assert.Equal(1, play.Seeded().equips.Find(e => e.id == 201).locked);
             Assert.NotNull(StandIn.Find(Slots + "item_1/equip_101_1/iconLock"));
             Assert.NotNull(StandIn.Find(Forms + "equipmentDetailsPanel/equipment_panel/iconPanel/IconItem(Clone)_1_201/iconLock"));
             play.Tap(Forms + "equipmentDetailsPanel/equipment_panel/iconPanel/IconItem(Clone)_1_201");
             play.Frame();
-            Assert.Equal(0, Hero(play.Server).equips.Find(e => e.id == 201).locked);
+            Assert.Equal(0, play.Seeded().equips.Find(e => e.id == 201).locked);
             Assert.Null(StandIn.Find(Slots + "item_1/equip_101_1/iconLock"));
             Assert.NotNull(StandIn.Find(Forms + "equipmentDetailsPanel/equipment_panel/iconPanel/IconItem(Clone)_1_201/iconunLock"));
             Assert.Empty(StandIn.Errors);
@@ -274,11 +269,11 @@ public class CharacterTests
             Assert.Equal(new[] { "4", "5", "4000" }, new[] { "strenge", "stone", "silver" }.Select(c => Play.Text(Form + "contentbg2/" + c + "/text")));
             var piece = Play.Data.memberMap[101].equipMap[1];
             Assert.Equal(3, piece.strengthenlevel);
-            Assert.Equal(Rules.EquipForce(play.Server, Hero(play.Server).equips.Find(e => e.id == 201)), piece.grade);
+            Assert.Equal(Rules.EquipForce(play.Server, play.Seeded().equips.Find(e => e.id == 201)), piece.grade);
             Assert.Equal("评分:" + piece.grade, Play.Text(Form + "score"));
             Assert.Equal(97000, Play.Data.GameProperty.GetIntValue("silver"));
             play.Until(() => Play.Data.propList.Find(p => p.code == 260125).num == 16, "the stones spent");
-            Assert.Equal(97000, Hero(play.Server).silver);
+            Assert.Equal(97000, play.Seeded().silver);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -294,10 +289,10 @@ public class CharacterTests
             play.Until(() => Play.Shows("强化失败"), "the failure");
             Assert.Equal("<color=#00FF00>青钢剑 (+2)</color>", Play.Text(Forms + "equipStrengthPanel/equipment_name"));
             Assert.Equal(2, Play.Data.memberMap[101].equipMap[1].strengthenlevel);
-            Assert.Equal(2, Hero(play.Server).equips.Find(e => e.id == 201).strengthen);
+            Assert.Equal(2, play.Seeded().equips.Find(e => e.id == 201).strengthen);
             Assert.Equal(97000, Play.Data.GameProperty.GetIntValue("silver"));
             play.Until(() => Play.Data.propList.Find(p => p.code == 260125).num == 16, "the stones spent");
-            Assert.Equal(97000, Hero(play.Server).silver);
+            Assert.Equal(97000, play.Seeded().silver);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -311,7 +306,7 @@ public class CharacterTests
             play.Tap(Forms + "equipmentDetailsPanel/btn_panel_1/btnstrengthen_1");
             play.Tap(Forms + "equipStrengthPanel/btn_strengthen");
             Assert.True(Play.Shows("强化石数量不足"));
-            Assert.Equal(2, Hero(play.Server).equips.Find(e => e.id == 201).strengthen);
+            Assert.Equal(2, play.Seeded().equips.Find(e => e.id == 201).strengthen);
         }
         using (var play = Open(hero => hero.silver = 2999))
         {
@@ -319,7 +314,7 @@ public class CharacterTests
             play.Tap(Forms + "equipmentDetailsPanel/btn_panel_1/btnstrengthen_1");
             play.Tap(Forms + "equipStrengthPanel/btn_strengthen");
             Assert.True(Play.Shows("银两不足"));
-            Assert.Equal(20, Hero(play.Server).items.Find(i => i.code == 260125).num);
+            Assert.Equal(20, play.Seeded().items.Find(i => i.code == 260125).num);
         }
         using (var play = Open(hero => hero.equips.Find(e => e.id == 201).strengthen = 5))
         {
@@ -348,13 +343,13 @@ public class CharacterTests
             Assert.Null(StandIn.Find(Form + "scrollView/content/IconItem(Clone)"));
             Assert.Equal(14, Play.Data.memberMap[101].skillMap[2].code);
             Assert.True(Play.Data.skillData[14].used);
-            Assert.Equal(2, Hero(play.Server).FindMember(101).skills.Find(s => s.code == 14).attack_place);
+            Assert.Equal(2, play.Seeded().FindMember(101).skills.Find(s => s.code == 14).attack_place);
 
             play.Tap(Form + "top/skill_item_panel/skill_item/btn_uload");
             play.Until(() => StandIn.Find(SkillSlots + "skill_item_2/skill_0_2") != null, "slot 2 empty");
             Assert.False(Play.Data.memberMap[101].skillMap.ContainsKey(2));
             Assert.False(Play.Data.skillData[14].used);
-            Assert.Equal(0, Hero(play.Server).FindMember(101).skills.Find(s => s.code == 14).attack_place);
+            Assert.Equal(0, play.Seeded().FindMember(101).skills.Find(s => s.code == 14).attack_place);
             Assert.NotNull(StandIn.Find(Form + "scrollView/content/IconItem(Clone)"));
 
             play.Tap(Form + "sort_-2");
@@ -424,13 +419,13 @@ public class CharacterTests
             Assert.Equal("6/100", Play.Text(Prop + "danyao/val_text"));
             Assert.Equal("2", Play.Text(Top + "IconItem/num"));
             Assert.Equal(2, Play.Data.propData[307].num);
-            Assert.Equal(2, Hero(play.Server).items.Find(i => i.code == 260301).num);
+            Assert.Equal(2, play.Seeded().items.Find(i => i.code == 260301).num);
 
             play.Tap(Forms + "danyao_panel/bottom/scrollView/content/Item(Clone)_308");
             play.Tap(Top + "btn_use");
             play.Until(() => Play.Text(Prop + "bg4/strength") == "力道:17", "the strength");
             Assert.True(Play.Shows("永久力道属性 +2"));
-            Assert.Equal(17, Hero(play.Server).FindMember(101).lidao_points);
+            Assert.Equal(17, play.Seeded().FindMember(101).lidao_points);
             Assert.Equal(7, Play.Data.memberMap[101].userdanyaonum);
             Assert.Empty(StandIn.Errors);
         }
@@ -469,15 +464,15 @@ public class CharacterTests
             Assert.Null(StandIn.Find(Forms + "reincarn_panel"));
             Assert.Equal("【1重】可随机分配100点基础属性", Play.Text(Forms + "lianti_panel/scrollView/title"));
             Assert.Equal(1, Play.Data.memberMap[101].reincarnation);
-            Assert.Equal(Hero(play.Server).FindMember(101).points, Play.Data.memberMap[101].lianti_points);
+            Assert.Equal(play.Seeded().FindMember(101).points, Play.Data.memberMap[101].lianti_points);
             Assert.Equal(100000, Play.Data.GameProperty.GetIntValue("silver"));
 
             play.Tap(Forms + "lianti_panel/btn_rebuild");
             Assert.Equal("确认花费50元宝重新分配属性?", Play.Text("UIManager/AlertView/content/info"));
             play.Tap("UIManager/AlertView/content/btnOK");
             play.Until(() => Play.Data.GameProperty.GetIntValue("acer") == 450, "the re-deal");
-            Assert.Equal(450, Hero(play.Server).acer);
-            Assert.Equal(Hero(play.Server).FindMember(101).points, Play.Data.memberMap[101].lianti_points);
+            Assert.Equal(450, play.Seeded().acer);
+            Assert.Equal(play.Seeded().FindMember(101).points, Play.Data.memberMap[101].lianti_points);
             play.Tap(Forms + "lianti_panel/bt_close");
             int[] points = Play.Data.memberMap[101].lianti_points;
             Assert.Equal(points[3] > 0 ? "+" + points[3] : null, Play.Text(Prop + "bg1/root_bone/points"));
@@ -506,14 +501,14 @@ public class CharacterTests
             play.Tap("UIManager/AlertView/content/btnOK");
             Assert.True(Play.Shows("银两不足"));
             Assert.Null(StandIn.Find(Forms + "lianti_panel"));
-            Assert.Equal(1, Hero(play.Server).FindMember(101).reincarnation);
+            Assert.Equal(1, play.Seeded().FindMember(101).reincarnation);
 
             play.Tap(Tab + "playerPanel/ProMember_1/headItem/head(Clone)_2_102");
             play.Tap(Prop + "btnzhuansheng");
             play.Tap(Forms + "lianti_panel/btn_rebuild");
             play.Tap("UIManager/AlertView/content/btnOK");
             Assert.Equal("元宝不足", Play.Text(Forms + "lianti_panel/toast/Text"));
-            Assert.Equal(40, Hero(play.Server).acer);
+            Assert.Equal(40, play.Seeded().acer);
 
             play.Tap(Forms + "lianti_panel/bt_close");
             play.Tap(Tab + "playerPanel/ProMember_2/headItem/head(Clone)_3_103");

@@ -10,11 +10,6 @@ public class DuelTests
     const string Ground = "bottomCanvas/DuelGround/";
     const string Rows = Ground + "challengerscrollview/content/";
 
-    static Player Hero(Play play)
-    {
-        return play.Server.World.FindAccount("hero").player;
-    }
-
     static void Open(Play play)
     {
         play.Tap(Lobby);
@@ -60,7 +55,7 @@ public class DuelTests
             play.Login();
             Open(play);
             Challenge(play, 1003);
-            Player hero = Hero(play);
+            Player hero = play.Seeded();
             Player friend = play.Server.World.FindPlayer(1003);
             PkRecord duel = play.Server.World.pks[0];
             bool won = duel.winid == 1001;
@@ -71,7 +66,7 @@ public class DuelTests
             Assert.Equal("威望:" + hero.prestige, Play.Text(Ground + "infoPanel/weiwang"));
             Assert.Equal("挑战剩余:4", Play.Text(Ground + "infoPanel/remain"));
             Assert.Equal(1, hero.pkwarnum);
-            Assert.Equal(Hero(play).FindMember(101).exp, Play.Data.memberMap[101].exp);
+            Assert.Equal(play.Seeded().FindMember(101).exp, Play.Data.memberMap[101].exp);
 
             // fought: the row no longer challenges
             play.Tap(Ground + "attack(Clone)/btnClose");
@@ -128,7 +123,7 @@ public class DuelTests
             WatchToTheEnd(play, Ground);
             Assert.Equal(2, Play.Data.GameProperty.GetIntValue("acer"));
             Assert.Equal("2", Play.Text("Canvas/container/shouye_panel/shouyeContainer/top_panel/bg/goldText"));
-            Assert.Equal(2, Hero(play).acer);
+            Assert.Equal(2, play.Seeded().acer);
             play.Tap(Ground + "attack(Clone)/btnClose");
 
             play.Tap(Rows + "playeritem(Clone)_1002/btnchallenge");
@@ -137,7 +132,7 @@ public class DuelTests
             Assert.Null(StandIn.Find(Ground + "tipPanel"));
             play.Frame();
             Assert.Single(play.Server.World.pks);
-            Assert.Equal(6, Hero(play).pkwarnum);
+            Assert.Equal(6, play.Seeded().pkwarnum);
         }
     }
 }

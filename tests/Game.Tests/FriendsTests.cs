@@ -17,21 +17,11 @@ public class FriendsTests
     const string Friend1 = Panel + "friendPage/scrollView/content/FriendItem_1/";
     const string Request = Panel + "applyPage/scrollView/content/FriendItem_1002/";
 
-    static Player Seeded(Play play, string user)
-    {
-        return play.Server.World.FindAccount(user).player;
-    }
-
-    static bool Active(string path)
-    {
-        return StandIn.Find(path) != null;
-    }
-
     static Play OpenFriends(System.Action<Server> setup = null)
     {
         Play play = new Play(setup).Login();
         play.Tap(Lobby + "content/btn_friend");
-        play.Until(() => Active(Friend1 + "name"), "the friend list");
+        play.Until(() => Play.Active(Friend1 + "name"), "the friend list");
         return play;
     }
 
@@ -40,17 +30,17 @@ public class FriendsTests
     {
         using (var play = OpenFriends())
         {
-            Assert.True(Active(Lobby + "content/btn_friend/new"));
+            Assert.True(Play.Active(Lobby + "content/btn_friend/new"));
             Assert.Equal("苏晚晴", Play.Text(Friend1 + "name"));
-            Assert.True(Active(Friend1 + "btn_send"));
-            Assert.True(Active(Friend1 + "btn_get"));
+            Assert.True(Play.Active(Friend1 + "btn_send"));
+            Assert.True(Play.Active(Friend1 + "btn_get"));
             Assert.Equal(1003, Play.Data.friendMap[1].uid);
-            Assert.True(Active(Panel + "tabs/btn_friend/new"));
-            Assert.True(Active(Panel + "tabs/btn_apply/new"));
+            Assert.True(Play.Active(Panel + "tabs/btn_friend/new"));
+            Assert.True(Play.Active(Panel + "tabs/btn_apply/new"));
 
             play.Tap(Panel + "tabs/btn_apply");
             Assert.Equal("柳青云", Play.Text(Request + "name"));
-            Assert.True(Active(Request + "btn_agree"));
+            Assert.True(Play.Active(Request + "btn_agree"));
             Assert.Equal(1002, Play.Data.applyFriendMap[1002].uid);
             Assert.True(StandIn.Find(Panel + "applyPage/allowToggle").GetComponent<Toggle>().isOn);
             Assert.Empty(StandIn.Errors);
@@ -90,9 +80,9 @@ public class FriendsTests
 
             play.Tap(Info + "playerPanel/ProMember_1/headItem/head(Clone)_1");
             Assert.Equal("秦烈", Play.Text(Info + "scrollView/scrollContent/property/name_text"));
-            Assert.True(Active(Info + "playerPanel/ProMember_1/headBox"));
+            Assert.True(Play.Active(Info + "playerPanel/ProMember_1/headBox"));
             Assert.Equal(603, Play.Data.dicmember[122].equipMap[1].id);
-            Assert.True(Active(Info + "scrollView/scrollContent/eq_skill/equipment/equipment_item_panel/item_1/equip_1_1"));
+            Assert.True(Play.Active(Info + "scrollView/scrollContent/eq_skill/equipment/equipment_item_panel/item_1/equip_1_1"));
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -106,7 +96,7 @@ public class FriendsTests
             play.Type(Panel + "findPage/keyInput", "无名氏");
             play.Tap(Panel + "findPage/btn_search");
             Assert.True(Play.Shows("该玩家不存在"));
-            Assert.False(Active(Panel + "findPage/result"));
+            Assert.False(Play.Active(Panel + "findPage/result"));
         }
     }
 
@@ -117,10 +107,10 @@ public class FriendsTests
         {
             play.Tap(Panel + "tabs/btn_apply");
             play.Tap(Request + "btn_agree");
-            play.Until(() => Play.Data.friendMap.Count == 2 && !Active(Panel + "tabs/btn_apply/new"), "the new friend and the badge off");
+            play.Until(() => Play.Data.friendMap.Count == 2 && !Play.Active(Panel + "tabs/btn_apply/new"), "the new friend and the badge off");
             Assert.Empty(Play.Data.applyFriendMap);
-            Assert.False(Active(Request + "name"));
-            Assert.Contains(Seeded(play, "rival").friends, f => f.uid == 1001);
+            Assert.False(Play.Active(Request + "name"));
+            Assert.Contains(play.Seeded("rival").friends, f => f.uid == 1001);
 
             play.Tap(Panel + "tabs/btn_friend");
             Assert.Contains(Play.Data.friendMap.Values, f => f.uid == 1002);
@@ -138,8 +128,8 @@ public class FriendsTests
             play.Tap(Request + "btn_refuse");
             play.Until(() => Play.Data.friendMap.Count == 1, "the lists again");
             Assert.Empty(Play.Data.applyFriendMap);
-            Assert.Empty(Seeded(play, "hero").friendwait);
-            Assert.Empty(Seeded(play, "rival").friends);
+            Assert.Empty(play.Seeded("hero").friendwait);
+            Assert.Empty(play.Seeded("rival").friends);
         }
     }
 
@@ -149,9 +139,9 @@ public class FriendsTests
         using (var play = OpenFriends())
         {
             play.Tap(Friend1 + "btn_del");
-            play.Until(() => !Active(Friend1 + "name"), "the row gone");
+            play.Until(() => !Play.Active(Friend1 + "name"), "the row gone");
             Assert.Empty(Play.Data.friendMap);
-            Assert.Empty(Seeded(play, "friend").friends);
+            Assert.Empty(play.Seeded("friend").friends);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -164,15 +154,15 @@ public class FriendsTests
             play.Tap(Friend1 + "btn_send");
             Assert.True(Play.Shows("赠送成功"));
             Assert.Equal(1, Play.Data.sendchivalrousnum);
-            Assert.False(Active(Friend1 + "btn_send"));
-            Assert.Contains(1001, Seeded(play, "friend").chivalrousin);
+            Assert.False(Play.Active(Friend1 + "btn_send"));
+            Assert.Contains(1001, play.Seeded("friend").chivalrousin);
 
             play.Tap(Friend1 + "btn_get");
             Assert.True(Play.Shows("收取成功"));
-            Assert.False(Active(Friend1 + "btn_get"));
+            Assert.False(Play.Active(Friend1 + "btn_get"));
             play.Until(() => Play.Data.NewMessageFlag.GetIntValue("hasChivalrous") == 0, "the badges again");
-            Assert.False(Active(Panel + "tabs/btn_friend/new"));
-            Assert.Equal(105, Seeded(play, "hero").chivalrous);
+            Assert.False(Play.Active(Panel + "tabs/btn_friend/new"));
+            Assert.Equal(105, play.Seeded("hero").chivalrous);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -195,7 +185,7 @@ public class FriendsTests
             Assert.Equal(1, Play.Data.sendchivalrousnum);
             play.Tap(Friend2 + "btn_send");
             Assert.Equal(2, Play.Data.sendchivalrousnum);
-            Assert.False(Active(Friend2 + "btn_send"));
+            Assert.False(Play.Active(Friend2 + "btn_send"));
         }
     }
 
@@ -207,7 +197,7 @@ public class FriendsTests
             play.Tap(Panel + "tabs/btn_apply");
             play.Tap(Panel + "applyPage/allowToggle");
             Assert.False(Play.Data.canAddfriend);
-            Assert.Equal(1, Seeded(play, "hero").canaddfriend);
+            Assert.Equal(1, play.Seeded("hero").canaddfriend);
 
             play.Tap(Panel + "tabs/btn_friend");
             play.Tap(Panel + "tabs/btn_apply");
@@ -226,13 +216,13 @@ public class FriendsTests
             play.Tap(Panel + "findPage/btn_search");
             play.Tap(Panel + "findPage/result/btn_add");
             Assert.True(Play.Shows("对方不接受好友申请"));
-            Assert.Empty(Seeded(play, "rival").friendwait);
+            Assert.Empty(play.Seeded("rival").friendwait);
 
             play.Type(Panel + "findPage/keyInput", "苏晚晴");
             play.Tap(Panel + "findPage/btn_search");
             play.Tap(Panel + "findPage/result/btn_add");
             Assert.True(Play.Shows("你们已经是好友了"));
-            Assert.Empty(Seeded(play, "friend").friendwait);
+            Assert.Empty(play.Seeded("friend").friendwait);
         }
     }
 }

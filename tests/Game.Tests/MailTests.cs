@@ -16,21 +16,11 @@ public class MailTests
     const string Mail1 = Panel + "scrollView/content/1/";
     const string Mail2 = Panel + "scrollView/content/2/";
 
-    static Player Seeded(Play play, string user)
-    {
-        return play.Server.World.FindAccount(user).player;
-    }
-
-    static bool Active(string path)
-    {
-        return StandIn.Find(path) != null;
-    }
-
     static Play OpenMail()
     {
         Play play = new Play().Login();
         play.Tap(Lobby + "btn_mail");
-        play.Until(() => Active(Mail2 + "sender"), "the mail list");
+        play.Until(() => Play.Active(Mail2 + "sender"), "the mail list");
         return play;
     }
 
@@ -43,17 +33,17 @@ public class MailTests
             Assert.Equal("未领取", Play.Text(Mail1 + "btn_get/Text"));
             Assert.Equal("苏晚晴", Play.Text(Mail2 + "sender"));
             Assert.Equal("剩余7天", Play.Text(Mail2 + "timer"));
-            Assert.False(Active(Mail2 + "btn_get"));
+            Assert.False(Play.Active(Mail2 + "btn_get"));
             Assert.Equal(2, Play.Data.maxid);
 
             play.Tap(Mail2.TrimEnd('/'));
             Assert.Equal("明日一同去闯荡如何?", Play.Text(Panel + "MailInfoPanel/mailInfo0/Text"));
-            Assert.Equal(1, Seeded(play, "hero").mails.Find(m => m.msgid == 2).astatus);
+            Assert.Equal(1, play.Seeded("hero").mails.Find(m => m.msgid == 2).astatus);
 
             play.Tap(Panel + "MailInfoPanel/bt_close");
             play.Tap(Mail1.TrimEnd('/'));
             Assert.Equal("少侠初入江湖,略备薄礼,望笑纳。", Play.Text(Panel + "MailInfoPanel/mailInfo1/Text"));
-            Assert.True(Active(Panel + "MailInfoPanel/btn"));
+            Assert.True(Play.Active(Panel + "MailInfoPanel/btn"));
             Assert.Equal(2, StandIn.Find(Panel + "MailInfoPanel/itemList/content").transform.childCount);
             Assert.True(Play.Shows("attachList/content/lab_num(Clone)/text: x 500"));
             Assert.Empty(StandIn.Errors);
@@ -65,7 +55,7 @@ public class MailTests
     {
         using (var play = new Play().Login())
         {
-            Player hero = Seeded(play, "hero");
+            Player hero = play.Seeded("hero");
             lock (play.Server.World) Mails.Send(play.Server, hero, 2, hero.nickname, "自勉", string.Empty);
             play.Until(() => Play.Data.mailData.Count == 1, "the pushed mail");
             Assert.True(Play.Shows("有一封新的邮件"));
@@ -74,13 +64,13 @@ public class MailTests
             // The lobby's badges follow the next newMessage, here the one after collecting chivalry.
             play.Tap(Lobby + "content/btn_friend");
             play.Tap("bottomCanvas/FriendsPanel/friendPage/scrollView/content/FriendItem_1/btn_get");
-            play.Until(() => Active(Lobby + "btn_mail/new"), "the mail badge");
+            play.Until(() => Play.Active(Lobby + "btn_mail/new"), "the mail badge");
 
             play.Tap(Lobby + "btn_mail");
-            play.Until(() => Active(Panel + "scrollView/content/3/mailInfo"), "the mail list");
+            play.Until(() => Play.Active(Panel + "scrollView/content/3/mailInfo"), "the mail list");
             Assert.Equal("自勉", Play.Text(Panel + "scrollView/content/3/mailInfo"));
             Assert.Equal(0, Play.Data.NewMessageFlag.GetIntValue("newMail"));
-            Assert.False(Active(Lobby + "btn_mail/new"));
+            Assert.False(Play.Active(Lobby + "btn_mail/new"));
         }
     }
 
@@ -97,10 +87,10 @@ public class MailTests
             Assert.Equal(100500, Play.Data.GameProperty.GetIntValue("silver"));
             play.Until(() => Play.Data.equipmentList.Count == bag + 1, "the new equipment");
             Assert.Equal(22, Play.Data.propList.Find(p => p.code == 260125).num);
-            Assert.Equal(130, Seeded(play, "hero").prestige);
+            Assert.Equal(130, play.Seeded("hero").prestige);
 
             play.Tap(Mail1.TrimEnd('/'));
-            Assert.False(Active(Panel + "MailInfoPanel/btn"));
+            Assert.False(Play.Active(Panel + "MailInfoPanel/btn"));
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -112,18 +102,18 @@ public class MailTests
         {
             play.Tap(Panel + "bottom/delete");
             Assert.Equal(2, Play.Data.mailData.Count);
-            Assert.Equal(2, Seeded(play, "hero").mails.Count);
+            Assert.Equal(2, play.Seeded("hero").mails.Count);
 
             play.Tap(Mail2 + "Toggle");
             play.Tap(Panel + "bottom/delete");
-            play.Until(() => !Active(Mail2 + "sender"), "the row gone");
+            play.Until(() => !Play.Active(Mail2 + "sender"), "the row gone");
             Assert.True(Play.Shows("邮件删除成功"));
             Assert.Equal(new[] { 1 }, Play.Data.mailData.Keys);
 
             play.Tap(Panel + "bottom/selectall");
             play.Tap(Panel + "bottom/delete");
-            play.Until(() => !Active(Mail1 + "sender"), "the list empty");
-            Assert.Empty(Seeded(play, "hero").mails);
+            play.Until(() => !Play.Active(Mail1 + "sender"), "the list empty");
+            Assert.Empty(play.Seeded("hero").mails);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -141,8 +131,8 @@ public class MailTests
             play.Type(Write + "InputField", " 明日见 ");
             play.Tap(Write + "btn");
             Assert.True(Play.Shows("邮件发送成功"));
-            play.Until(() => !Active(Write.TrimEnd('/')), "the form closed");
-            Mail sent = Seeded(play, "friend").mails.Single();
+            play.Until(() => !Play.Active(Write.TrimEnd('/')), "the form closed");
+            Mail sent = play.Seeded("friend").mails.Single();
             Assert.Equal("明日见", sent.msg);
             Assert.Equal("萧逸风", sent.nickname);
             Assert.Equal(2, sent.msgtype);
@@ -159,8 +149,8 @@ public class MailTests
             play.Type(Panel + "SendMailPanel/InputField", "无人收");
             play.Tap(Panel + "SendMailPanel/btn");
             Assert.True(Play.Shows("请选择收件人"));
-            Assert.True(Active(Panel + "SendMailPanel"));
-            Assert.Empty(Seeded(play, "friend").mails);
+            Assert.True(Play.Active(Panel + "SendMailPanel"));
+            Assert.Empty(play.Seeded("friend").mails);
         }
     }
 }

@@ -103,6 +103,23 @@ public sealed class Play : IDisposable
         return go == null ? null : go.GetComponent<Text>().text;
     }
 
+    /// <summary>Whether the path names an active object.</summary>
+    public static bool Active(string path)
+    {
+        return StandIn.Find(path) != null;
+    }
+
+    /// <summary>The server's state of a seeded account's player.</summary>
+    public static Player Seeded(Server server, string user = "hero")
+    {
+        return server.World.FindAccount(user).player;
+    }
+
+    public Player Seeded(string user = "hero")
+    {
+        return Seeded(Server, user);
+    }
+
     /// <summary>Whether any active text on the screen holds the given text.</summary>
     public static bool Shows(string text)
     {

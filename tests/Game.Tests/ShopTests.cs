@@ -21,11 +21,6 @@ public class ShopTests
         return play;
     }
 
-    static Player Hero(Server server)
-    {
-        return server.World.FindAccount("hero").player;
-    }
-
     static int[] Offer()
     {
         return Enumerable.Range(0, StandIn.Find(Rows).transform.childCount)
@@ -53,7 +48,7 @@ public class ShopTests
             play.Tap(Shop + "btn_refresh");
             play.Until(() => Play.Data.GameProperty.GetIntValue("acer") == 450, "the paid refresh");
             Assert.Equal(new[] { 5, 6, 7, 8, 1, 2 }, Offer());
-            Assert.Equal(450, Hero(play.Server).acer);
+            Assert.Equal(450, play.Seeded().acer);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -61,13 +56,13 @@ public class ShopTests
     [Fact]
     public void PaidRefreshNeedsTheAcer()
     {
-        using (var play = OpenShop(s => { Hero(s).acer = 40; Hero(s).shopflash = 1; }))
+        using (var play = OpenShop(s => { Play.Seeded(s).acer = 40; Play.Seeded(s).shopflash = 1; }))
         {
             play.Tap(Shop + "btn_refresh");
             Assert.True(Play.Shows("元宝不足"));
             play.Wait(1);
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Offer());
-            Assert.Equal(1, Hero(play.Server).shopflash);
+            Assert.Equal(1, play.Seeded().shopflash);
             Assert.Equal(40, Play.Data.GameProperty.GetIntValue("acer"));
         }
     }
@@ -93,7 +88,7 @@ public class ShopTests
             play.Tap("Canvas/container/cangku_panel/top/btn_panel/btn_4");
             Assert.Equal("25", Play.Text("Canvas/container/cangku_panel/content/ItemBagPanel(Clone)/scrollView/content/prop_1/obj/num"));
             Assert.Equal("4", Play.Text("Canvas/container/cangku_panel/content/ItemBagPanel(Clone)/scrollView/content/prop_0/obj/num"));
-            Assert.Equal(99500, Hero(play.Server).silver);
+            Assert.Equal(99500, play.Seeded().silver);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -101,7 +96,7 @@ public class ShopTests
     [Fact]
     public void PurchaseNeedsTheMoney()
     {
-        using (var play = OpenShop(s => { Hero(s).silver = 100; Hero(s).acer = 5; }))
+        using (var play = OpenShop(s => { Play.Seeded(s).silver = 100; Play.Seeded(s).acer = 5; }))
         {
             play.Tap(Rows + "shop_item_1/btn_buy");
             play.Until(() => Play.Shows("银两不足"), "too little silver");
@@ -109,8 +104,8 @@ public class ShopTests
             play.Until(() => Play.Shows("元宝不足"), "too little acer");
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Offer());
             Assert.Equal(100, Play.Data.GameProperty.GetIntValue("silver"));
-            Assert.Equal(5, Hero(play.Server).acer);
-            Assert.Equal(20, Hero(play.Server).items.Find(i => i.code == 260125).num);
+            Assert.Equal(5, play.Seeded().acer);
+            Assert.Equal(20, play.Seeded().items.Find(i => i.code == 260125).num);
         }
     }
 }

@@ -35,11 +35,6 @@ public class StorageTests
         return play;
     }
 
-    static Player Hero(Server server)
-    {
-        return server.World.FindAccount("hero").player;
-    }
-
     static string Count()
     {
         return StandIn.Find(PropInfo + "select_num").GetComponent<UnityEngine.UI.InputField>().text;
@@ -119,7 +114,7 @@ public class StorageTests
             play.Until(() => Play.Text(EquipBag + "bottom/num") == "5/50", "the bag reloaded");
             Assert.Equal(101300, Play.Data.GameProperty.GetIntValue("silver"));
             Assert.Equal(new[] { 205, 206, 208, 210, 213 }, Play.Data.equipmentList.Select(e => e.id).ToArray());
-            Assert.Equal(101300, Hero(play.Server).silver);
+            Assert.Equal(101300, play.Seeded().silver);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -159,7 +154,7 @@ public class StorageTests
             play.Tap(Tips + "btnSave");
             play.Wait(1);
             Assert.Contains(Play.Data.equipmentList, e => e.id == 210);
-            Assert.Contains(Hero(play.Server).equips, e => e.id == 210);
+            Assert.Contains(play.Seeded().equips, e => e.id == 210);
             Assert.Equal(100000, Play.Data.GameProperty.GetIntValue("silver"));
         }
     }
@@ -207,7 +202,7 @@ public class StorageTests
             Assert.Equal(52, Play.Data.GameProperty.GetIntValue("equipmentNum"));
             Assert.Equal(52, StandIn.Find(EquipBag + "scrollView/content").transform.childCount);
             play.Until(() => Held(260122) == 1, "the cards spent");
-            Assert.Equal(52, Hero(play.Server).equipmentNum);
+            Assert.Equal(52, play.Seeded().equipmentNum);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -230,7 +225,7 @@ public class StorageTests
             play.Tap(BuyExpend + "btnOk");
             play.Until(() => Play.Shows("购买成功") && Held(260122) == 5, "two cards bought");
             Assert.Equal(480, Play.Data.GameProperty.GetIntValue("acer"));
-            Assert.Equal(480, Hero(play.Server).acer);
+            Assert.Equal(480, play.Seeded().acer);
             Assert.Equal(50, Play.Data.GameProperty.GetIntValue("equipmentNum"));
         }
     }
@@ -238,7 +233,7 @@ public class StorageTests
     [Fact]
     public void CardsNeedTheAcer()
     {
-        using (var play = Storage(s => Hero(s).acer = 15))
+        using (var play = Storage(s => Play.Seeded(s).acer = 15))
         {
             play.Tap(EquipBag + "bottom/bt_expend_equip");
             for (int i = 0; i < 3; i++) play.Tap(BuyPanel + "select_num/btnAdd");
@@ -249,7 +244,7 @@ public class StorageTests
             Assert.Null(StandIn.Find(BuyExpend));
             play.Wait(1);
             Assert.Equal(3, Held(260122));
-            Assert.Equal(15, Hero(play.Server).acer);
+            Assert.Equal(15, play.Seeded().acer);
         }
     }
 
@@ -267,7 +262,7 @@ public class StorageTests
             Assert.True(Play.Data.skillData.ContainsKey(17));
             Assert.Equal(0, Held(260503));
             Assert.Equal("1/50", Play.Text(SkillBag + "bottom/num"));
-            Assert.Contains(Hero(play.Server).FindMember(101).skills, k => k.code == 17);
+            Assert.Contains(play.Seeded().FindMember(101).skills, k => k.code == 17);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -283,13 +278,13 @@ public class StorageTests
             play.Until(() => Play.Shows("习武失败"), "the failed study (10025)");
             Assert.False(Play.Data.skillData.ContainsKey(17));
             Assert.Equal(0, Held(260503));
-            Assert.DoesNotContain(Hero(play.Server).items, i => i.code == 260503);
+            Assert.DoesNotContain(play.Seeded().items, i => i.code == 260503);
 
             play.Tap(SkillBag + "scrollView/content/skill_0");
             play.Tap(SkillInfo + "btnStudy");
             play.Until(() => Play.Shows("已经学会这门武学"), "a known skill refused");
             Assert.Equal(1, Held(260502));
-            Assert.Contains(Hero(play.Server).items, i => i.code == 260502);
+            Assert.Contains(play.Seeded().items, i => i.code == 260502);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -312,7 +307,7 @@ public class StorageTests
             play.Tap(AllSell + "btnOk");
             play.Until(() => Play.Shows("获得500银两") && Play.Text(SkillBag + "bottom/num") == "0/50", "the quality-2 books turned into silver");
             Assert.Equal(101500, Play.Data.GameProperty.GetIntValue("silver"));
-            Assert.Equal(101500, Hero(play.Server).silver);
+            Assert.Equal(101500, play.Seeded().silver);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -335,7 +330,7 @@ public class StorageTests
             play.Until(() => Play.Shows("归隐成功"), "the member dismissed");
             Assert.False(Play.Data.memberMap.ContainsKey(106));
             Assert.Equal("5/50", Play.Text(MemberBag + "bottom/num"));
-            Assert.Null(Hero(play.Server).FindMember(106));
+            Assert.Null(play.Seeded().FindMember(106));
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -354,7 +349,7 @@ public class StorageTests
             play.Tap(PropInfo + "btnSell");
             play.Until(() => Play.Shows("获得60银两") && Play.Text(ItemBag + "prop_2/obj/num") == "3", "three ores sold");
             Assert.Equal(100060, Play.Data.GameProperty.GetIntValue("silver"));
-            Assert.Equal(3, Hero(play.Server).items.Find(i => i.code == 260101).num);
+            Assert.Equal(3, play.Seeded().items.Find(i => i.code == 260101).num);
             Assert.Empty(StandIn.Errors);
         }
     }
@@ -389,7 +384,7 @@ public class StorageTests
             play.Tap(PropInfo + "btnUse");
             play.Until(() => Play.Shows("获得30点侠义值") && Play.Text(ItemBag + "prop_8/obj/num") == "1", "the token used");
             Assert.Equal(130, Play.Data.GameProperty.GetIntValue("chivalrous"));
-            Assert.Equal(130, Hero(play.Server).chivalrous);
+            Assert.Equal(130, play.Seeded().chivalrous);
 
             play.Tap(ItemBag + "prop_9");
             play.Tap(PropInfo + "btnUse");

@@ -9,11 +9,6 @@ public class TavernTests
     const string Lobby = "Canvas/container/shouye_panel/shouyeContainer/scrollView/content/btn_jiuguan";
     const string Tavern = "bottomCanvas/jiuguan_panel/";
 
-    static Player Hero(Play play)
-    {
-        return play.Server.World.FindAccount("hero").player;
-    }
-
     /// <summary>The recruit button of a candidate card (its fifth child), once the list shows.</summary>
     static GameObject RecruitButton(Play play, int slot)
     {
@@ -29,17 +24,17 @@ public class TavernTests
             play.Login();
             play.Tap(Lobby);
             string name = RecruitButton(play, 1).name;
-            Assert.Equal("btn_recruit_1_" + Hero(play).recruits[0].id, name);
+            Assert.Equal("btn_recruit_1_" + play.Seeded().recruits[0].id, name);
             Assert.Equal("人来人往，总有合客官心意的。", Play.Text(Tavern + "dialog/Text"));
 
-            int first = Hero(play).recruits[0].id;
+            int first = play.Seeded().recruits[0].id;
             play.Tap(Tavern + "btn_flush_0");
             play.Until(() => StandIn.Find(Tavern + "btn_flush_1") != null, "the free refresh");
-            Assert.NotEqual(first, Hero(play).recruits[0].id);
-            play.Until(() => RecruitButton(play, 1).name == "btn_recruit_1_" + Hero(play).recruits[0].id, "the new candidates");
+            Assert.NotEqual(first, play.Seeded().recruits[0].id);
+            play.Until(() => RecruitButton(play, 1).name == "btn_recruit_1_" + play.Seeded().recruits[0].id, "the new candidates");
             Assert.Equal("元宝刷新", Play.Text(Tavern + "btn_flush_1/Text"));
             Assert.Equal("客官里边请，今日来了几位好汉。", Play.Text(Tavern + "dialog/Text"));
-            Assert.Equal(500, Hero(play).acer);
+            Assert.Equal(500, play.Seeded().acer);
 
             play.Tap(Tavern + "btn_flush_1");
             Assert.Equal("是否花费20元宝进行刷新?", Play.Text("bottomCanvas/tips_panel(Clone)/content/title"));
@@ -47,7 +42,7 @@ public class TavernTests
             Assert.True(Play.Shows("花费20元宝"));
             play.Until(() => Play.Data.GameProperty.GetIntValue("acer") == 480, "the paid refresh");
             Assert.Equal("480", Play.Text("Canvas/container/shouye_panel/shouyeContainer/top_panel/bg/goldText"));
-            Assert.Equal(480, Hero(play).acer);
+            Assert.Equal(480, play.Seeded().acer);
             Assert.NotNull(StandIn.Find(Tavern + "btn_flush_2"));
             Assert.Empty(StandIn.Errors);
         }
@@ -61,7 +56,7 @@ public class TavernTests
             play.Login();
             play.Tap(Lobby);
             GameObject button = RecruitButton(play, 2);
-            int id = Hero(play).recruits[1].id;
+            int id = play.Seeded().recruits[1].id;
             StandIn.Tap(button);
             play.Frame();
             Assert.True(Play.Shows("确定招募该成员?"));
@@ -70,10 +65,10 @@ public class TavernTests
 
             Assert.True(Play.Shows("招募成员成功"));
             Assert.Equal(0, Play.Data.memberMap[id].place);
-            Assert.Equal(Hero(play).recruits[1].nickname, Play.Data.memberMap[id].nickname);
-            Member member = Hero(play).FindMember(id);
+            Assert.Equal(play.Seeded().recruits[1].nickname, Play.Data.memberMap[id].nickname);
+            Member member = play.Seeded().FindMember(id);
             Assert.Equal(0, member.place);
-            Assert.Equal(8, Hero(play).members.Count);
+            Assert.Equal(8, play.Seeded().members.Count);
             play.Until(() => RecruitButton(play, 2).GetComponent<Image>().color.r == 0, "the recruited card greyed");
             Assert.Empty(StandIn.Errors);
         }
@@ -97,8 +92,8 @@ public class TavernTests
             Assert.Null(StandIn.Find("bottomCanvas/tips_panel(Clone)"));
             Assert.True(Play.Shows("元宝不足"));
             play.Frame();
-            Assert.Equal(10, Hero(play).acer);
-            Assert.Equal(2, Hero(play).recruitflash);
+            Assert.Equal(10, play.Seeded().acer);
+            Assert.Equal(2, play.Seeded().recruitflash);
         }
     }
 
@@ -110,7 +105,7 @@ public class TavernTests
             play.Login();
             play.Tap(Lobby);
             RecruitButton(play, 3);
-            Recruit recruit = Hero(play).recruits[2];
+            Recruit recruit = play.Seeded().recruits[2];
             play.Tap(Tavern + "npc_3");
             const string Info = Tavern + "FriendsInfo/";
             Assert.Equal(recruit.nickname, Play.Text(Info + "scrollView/scrollContent/property/name_text"));
