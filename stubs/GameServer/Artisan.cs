@@ -70,9 +70,7 @@ namespace GameServer
             int num = J.Int(material, "num");
             if (J.Int(material, "objtype") == 1)
             {
-                Item item = player.items.Find(i => i.code == code);
-                item.num -= num;
-                if (item.num == 0) player.items.Remove(item);
+                player.TakeItem(player.items.Find(i => i.code == code), num);
                 return;
             }
             for (int n = 0; n < num; n++)

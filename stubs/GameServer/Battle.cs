@@ -246,18 +246,9 @@ namespace GameServer
         /// </summary>
         public static JsonData GiveExp(Member member, int exp)
         {
-            int levels = 0;
-            member.exp += exp;
-            while (member.levelexp > 0 && member.exp >= member.levelexp)
-            {
-                member.exp -= member.levelexp;
-                member.level++;
-                member.levelexp = member.level * 400;
-                levels++;
-            }
             JsonData json = J.Obj();
             json["playerid"] = member.id;
-            json["levelnum"] = levels;
+            json["levelnum"] = GameServer.Members.AddExp(member, exp);
             json["exp"] = exp;
             return json;
         }

@@ -103,8 +103,7 @@ namespace GameServer
             Item stones = player.items.Find(i => i.code == Stone);
             if (stones == null || stones.num < J.Int(cost, "stonenum")) throw new GameError(NoStones);
             if (player.silver < J.Int(cost, "silver")) throw new GameError(Members.NoSilver);
-            stones.num -= J.Int(cost, "stonenum");
-            if (stones.num == 0) player.items.Remove(stones);
+            player.TakeItem(stones, J.Int(cost, "stonenum"));
             player.silver -= J.Int(cost, "silver");
             JsonData json = J.Obj();
             if (call.World.random.Next(limit) < equip.strengthen)

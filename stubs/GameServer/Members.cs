@@ -32,15 +32,21 @@ namespace GameServer
         /// <summary>
         /// Experience; each level takes level*400 of it.
         /// </summary>
-        public static void AddExp(Member member, int exp)
+        /// <summary>
+        /// Adds exp; each level takes level*400. Returns the levels gained.
+        /// </summary>
+        public static int AddExp(Member member, int exp)
         {
+            int levels = 0;
             member.exp += exp;
-            while (member.exp >= member.levelexp)
+            while (member.levelexp > 0 && member.exp >= member.levelexp)
             {
                 member.exp -= member.levelexp;
                 member.level++;
                 member.levelexp = member.level * 400;
+                levels++;
             }
+            return levels;
         }
 
         [Action("getPlayerInfo")]
@@ -212,8 +218,7 @@ namespace GameServer
                 default: throw new GameError(Errors.BadRequest);
             }
             member.userdanyaonum += num;
-            item.num -= num;
-            if (item.num == 0) player.items.Remove(item);
+            player.TakeItem(item, num);
             JsonData json = J.Obj();
             json["property"] = property;
             json["propertyvalue"] = value;

@@ -158,6 +158,15 @@ namespace GameServer
             return item;
         }
 
+        /// <summary>
+        /// Takes num of the stack (the caller has checked there are that many); an empty stack goes.
+        /// </summary>
+        public void TakeItem(Item item, int num)
+        {
+            item.num -= num;
+            if (item.num <= 0) items.Remove(item);
+        }
+
         // The milestones area implements this in its own file to light the milestone badge.
         partial void MilepostFlag(Server server, ref int hasmilepost);
 

@@ -22,8 +22,7 @@ namespace GameServer
         private const int Ore = 260101;
         private const int Stone = 260125;
 
-        private static readonly Random Dice = new Random();
-
+        
         /// <summary>
         /// {id}: one bag piece (type 1, the client has removed it already); {qualityids: "2,4"}:
         /// every unlocked bag piece of those qualities (type 2, the client reloads the bag). Each
@@ -107,7 +106,7 @@ namespace GameServer
             }
             Item cards = player.items.Find(i => i.code == Card);
             if (cards == null || cards.num < cost) throw new GameError(Errors.BadRequest);
-            Take(player, cards, cost);
+            player.TakeItem(cards, cost);
             if (type == "equipment") player.equipmentNum += num;
             else if (type == "skill") player.wxNum += num;
             else player.playerNum += num;
@@ -142,9 +141,9 @@ namespace GameServer
             int code = J.Int(call.Server.Tables.Row("property", "code", book.code), "property_value");
             Member main = player.FindMember(player.playerid);
             if (main.skills.Exists(s => s.code == code)) throw new GameError(SkillKnown);
-            Take(player, book, 1);
+            player.TakeItem(book, 1);
             JsonData json = J.Obj();
-            if (Dice.Next(100000) >= J.Int(call.Server.Tables.Row("skills", "code", code), "success_rate"))
+            if (call.World.random.Next(100000) >= J.Int(call.Server.Tables.Row("skills", "code", code), "success_rate"))
             {
                 call.Code = 10025;
                 return json;
@@ -168,7 +167,7 @@ namespace GameServer
             {
                 Item book = Book(call, player, call.Int("id"));
                 silver = J.Int(call.Server.Tables.Row("property", "code", book.code), "sellprice");
-                Take(player, book, 1);
+                player.TakeItem(book, 1);
             }
             else
             {
@@ -250,7 +249,7 @@ namespace GameServer
             {
                 throw new GameError(Errors.BadRequest);
             }
-            Take(player, item, num);
+            player.TakeItem(item, num);
             return json;
         }
 
@@ -291,12 +290,6 @@ namespace GameServer
             Item book = player.items.Find(i => i.id == id);
             if (book == null || J.Int(call.Server.Tables.Row("property", "code", book.code), "type") != 5) throw new GameError(Errors.BadRequest);
             return book;
-        }
-
-        private static void Take(Player player, Item item, int num)
-        {
-            item.num -= num;
-            if (item.num <= 0) player.items.Remove(item);
         }
 
         private static void Gain(Dictionary<int, int> gains, int code, int num)
