@@ -4,7 +4,8 @@ using UnityEngine;
 /// The main game scene's script (on "Canvas"): the five tabs under Canvas/container and the bottom
 /// bar under bottomCanvas/bottom_panel that switches between them. A tab is made the first time it
 /// is shown and registered under its name; switching hides the other tabs and shows the chosen
-/// one, so each tab's OnEnable/OnDisable run as it comes and goes.
+/// one, so each tab's OnEnable/OnDisable run as it comes and goes; the lobby shown again shows the
+/// current acer and silver.
 /// </summary>
 public class GsMainGame : MonoBehaviour
 {
@@ -50,6 +51,12 @@ public class GsMainGame : MonoBehaviour
         if (Singleton<UIManager>.Instance.UIFormMap.ContainsKey(tabNames[index]))
         {
             Singleton<UIManager>.Instance.UIFormMap[tabNames[index]].SetActive(true);
+            MainPage main = Singleton<UIManager>.Instance.UIFormMap[tabNames[index]].GetComponent<MainPage>();
+            if (main)
+            {
+                main.SetGoldText();
+                main.SetSliverText();
+            }
         }
         else
         {

@@ -66,7 +66,7 @@ public class PageView : MonoBehaviour,IEndDragHandler,IDragHandler
         {
             btn_up.gameObject.SetActive(true);
             // The up button uses sprite page+1 and the down button uses sprite page, so pageBtn
-            // needs at least 3 entries for pages 0 to 2.
+            // needs 4 entries for pages 0 to 2 (down sprites 0-1, up sprites 2-3).
             btn_up.image.sprite = pageBtn[page+1];
         }
         if (page == 2)

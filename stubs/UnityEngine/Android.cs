@@ -1,5 +1,6 @@
 // Stands in for Unity's Android Java bridge (AndroidJavaClass / AndroidJavaObject). There is no Java
-// side: every Call is logged in StandIn.AndroidCalls as "method(arg, ...)" and does nothing else.
+// side: every Call is logged in StandIn.AndroidCalls and to the log (Debug.Log) as "method(arg, ...)"
+// and does nothing else.
 // So `download` only logs the address, and the billing call `startPayActivity` answers unpaid:
 // nothing is paid. Only a test's own StandIn.SendMessage (what the real plugin's UnitySendMessage
 // does on success) can reach the game.
@@ -24,6 +25,7 @@ namespace UnityEngine
         {
             string call = methodName + "(" + string.Join(", ", (args ?? new object[0]).Select(a => Convert.ToString(a))) + ")";
             lock (StandIn.AndroidCalls) StandIn.AndroidCalls.Add(call);
+            Debug.Log(call);
         }
 
         public T Call<T>(string methodName, params object[] args)

@@ -49,6 +49,12 @@ public class StartTests
             play.Frame();
             play.Tap(Create + "lifeView/btn_down");
             play.Wait(1);
+            play.Tap(Create + "lifeView/btn_down");
+            play.Wait(1);
+            Assert.Null(StandIn.Find(Create + "lifeView/btn_down"));
+            play.Tap(Create + "lifeView/btn_up");
+            play.Wait(1);
+            Assert.NotNull(StandIn.Find(Create + "lifeView/btn_down"));
             play.Type(Create + "nameInput", "林少侠");
             string face = StandIn.Find(Create + "headPanel/head(Clone)/faceImg").GetComponent<Image>().sprite.name;
             play.Tap(Create + "btn_confirm");

@@ -115,6 +115,8 @@ public class StorageTests
             Assert.Equal(101300, Play.Data.GameProperty.GetIntValue("silver"));
             Assert.Equal(new[] { 205, 206, 208, 210, 213 }, Play.Data.equipmentList.Select(e => e.id).ToArray());
             Assert.Equal(101300, play.Seeded().silver);
+            play.Tap(Bar + "btn_shouye");
+            Assert.Equal("101300", Play.Text(Play.Lobby + "/shouyeContainer/top_panel/bg/sliverText"));
             Assert.Empty(StandIn.Errors);
         }
     }
