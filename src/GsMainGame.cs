@@ -50,8 +50,9 @@ public class GsMainGame : MonoBehaviour
         }
         if (Singleton<UIManager>.Instance.UIFormMap.ContainsKey(tabNames[index]))
         {
-            Singleton<UIManager>.Instance.UIFormMap[tabNames[index]].SetActive(true);
-            MainPage main = Singleton<UIManager>.Instance.UIFormMap[tabNames[index]].GetComponent<MainPage>();
+            GameObject tab = Singleton<UIManager>.Instance.UIFormMap[tabNames[index]];
+            tab.SetActive(true);
+            MainPage main = tab.GetComponent<MainPage>();
             if (main)
             {
                 main.SetGoldText();
