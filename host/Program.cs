@@ -11,7 +11,7 @@ using UnityEngine;
 
 static class Program
 {
-    const string Help = "commands: tap PATH | type PATH TEXT | drag PATH DX DY [DROP_PATH] | wait SECONDS | screen | quit\n"
+    const string Help = "commands: tap PATH | type PATH TEXT | drag PATH DX DY [DROP_PATH] | key NAME | wait SECONDS | screen | quit\n"
         + "PATH is an object's path from its root, e.g. Canvas/login_panel/btn_login; put it in double quotes when it has spaces (\"Main Camera\").";
 
     static int Main(string[] args)
@@ -77,11 +77,12 @@ static class Program
                 case "drag":
                     StandIn.Drag(words[1], Number(words[2]), Number(words[3]), words.Count > 4 ? words[4] : null);
                     return 1;
+                case "key": StandIn.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); return 1;
                 case "wait": return (long)Math.Ceiling(Number(words[1]) / StandIn.FrameTime);
                 default: Console.WriteLine(Help); return 0;
             }
         }
-        catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is InvalidOperationException || e is ArgumentException || e is FormatException)
         {
             Console.WriteLine("error: " + (e is ArgumentOutOfRangeException ? "missing argument" : e.Message));
             return 0;

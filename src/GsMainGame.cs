@@ -5,7 +5,7 @@ using UnityEngine;
 /// bar under bottomCanvas/bottom_panel that switches between them. A tab is made the first time it
 /// is shown and registered under its name; switching hides the other tabs and shows the chosen
 /// one, so each tab's OnEnable/OnDisable run as it comes and goes; the lobby shown again shows the
-/// current acer and silver.
+/// current acer and silver. The back key asks to quit.
 /// </summary>
 public class GsMainGame : MonoBehaviour
 {
@@ -16,6 +16,8 @@ public class GsMainGame : MonoBehaviour
     private string[] tabButtons = new string[] { "btn_shouye", "btn_juese", "btn_cangku", "btn_chuangdang", "btn_shop" };
 
     private Transform container;
+
+    private GameObject quitPanel;
 
     private void Start()
     {
@@ -32,6 +34,16 @@ public class GsMainGame : MonoBehaviour
             EventTriggerListener.Get(bottom.transform.Find("bottom_main/" + tabButtons[i]).gameObject).onClick = OnClickTab;
         }
         ShowTab(0);
+    }
+
+    private void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape) && quitPanel == null)
+        {
+            quitPanel = Instantiate(Resources.Load("Prefabs/Base/QuitGamePnael")) as GameObject;
+            quitPanel.name = "QuitGamePnael";
+            quitPanel.transform.SetParent(GameObject.Find("bottomCanvas").transform, false);
+        }
     }
 
     private void OnClickTab(GameObject go)

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Settings form: shows the player's uid, toggles background music and sound effects, redeems a
-/// gift code, and returns to the login scene.
+/// gift code, returns to the login scene, and reincarnates the account (重生) once asked.
 /// </summary>
 public class SystemSet: GsUIForm {
 
@@ -17,6 +17,7 @@ public class SystemSet: GsUIForm {
 
     private Button btnGetgift;
     private Button btnLogin;
+    private Button btnReincarnation;
     private Button btnClose;
 
     AudioSource cameraSource;
@@ -31,6 +32,7 @@ public class SystemSet: GsUIForm {
          
         btnGetgift = parentPanel.Find("btnGet").GetComponent<Button>();
         btnLogin = parentPanel.Find("btnlogin").GetComponent<Button>();
+        btnReincarnation = parentPanel.Find("btnReincarnation").GetComponent<Button>();
         btnClose = parentPanel.Find("btnClose").GetComponent<Button>();
 
         // The music toggle pauses and resumes this source, so the scene must have an object named
@@ -38,6 +40,7 @@ public class SystemSet: GsUIForm {
         cameraSource = GameObject.Find("Main Camera").GetComponent<AudioSource>();
         btnGetgift.onClick.AddListener(onClickGet);
         btnLogin.onClick.AddListener(onClickLogin);
+        btnReincarnation.onClick.AddListener(onClickReincarnation);
         EventTriggerListener.Get(btnClose.gameObject).onClick = OnClose;
         music.onValueChanged.AddListener(delegate { this.changeMusicSwitch(); });
         sound.onValueChanged.AddListener(delegate { this.changeSoundSwitch(); });
@@ -117,6 +120,14 @@ public class SystemSet: GsUIForm {
         Singleton<UIManager>.Instance.CloseAllForm();
         Singleton<GsGameData>.Instance.ClearData();
        
+    }
+
+    /// <summary>
+    /// The account's character is taken away and a new one is created, so the player is asked first.
+    /// </summary>
+    public void onClickReincarnation()
+    {
+        Singleton<UIManager>.Instance.ShowAlertView("重生后将失去当前角色并重新创建，确定重生?", "重生", (a) => { Singleton<GsGameData>.Instance.gamenet.sendReincarnation(); });
     }
 
     public void onClickGet() {

@@ -132,6 +132,29 @@ namespace GameServer
         }
 
         /// <summary>
+        /// Rebirth (重生): takes the account's character away, its player with its members and
+        /// bags, and the other players' ties to it (friends, requests, chivalry, duel opponents and
+        /// records), so that the account creates a new one, now and at its next login.
+        /// </summary>
+        [Action("reincarnation")]
+        public static JsonData Reincarnation(Call call)
+        {
+            Player player = call.Player;
+            call.Account.player = null;
+            foreach (Account account in call.World.accounts)
+            {
+                Player other = account.player;
+                if (other == null) continue;
+                other.friends.RemoveAll(f => f.uid == player.uid);
+                other.friendwait.Remove(player.uid);
+                other.chivalrousin.Remove(player.uid);
+                other.pklist.RemoveAll(f => f.uid == player.uid);
+            }
+            call.World.pks.RemoveAll(r => r.uid == player.uid || r.touid == player.uid);
+            return J.Obj();
+        }
+
+        /// <summary>
         /// The starting gift for the request's type, given once. The client has no case for the
         /// reply.
         /// </summary>

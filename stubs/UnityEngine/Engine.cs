@@ -184,7 +184,7 @@ namespace UnityEngine
                 if (StandIn.TweenUpdate != null) StandIn.TweenUpdate(StandIn.FrameTime);
                 EndOfFrame();
             }
-            finally { inFrame = false; }
+            finally { inFrame = false; Input.down.Clear(); }
         }
 
         static void EndOfFrame()
@@ -503,6 +503,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             pendingScene = null;
+            Input.down.Clear();
             suspended = 0;
             now = 0;
             frameCount = 0;

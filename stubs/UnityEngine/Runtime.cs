@@ -1,4 +1,4 @@
-// Stands in for Unity's runtime services and small components: Application, Time, Screen,
+// Stands in for Unity's runtime services and small components: Application, Time, Input, Screen,
 // SystemInfo, Debug, PlayerPrefs, SceneManager, coroutine yield types, Camera, CanvasGroup,
 // AudioSource, and the asset types Sprite, AudioClip and TextAsset. Settings come from StandIn.
 using System;
@@ -34,6 +34,16 @@ namespace UnityEngine
 
         /// <summary>Old name of SceneManager.LoadScene.</summary>
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
+    }
+
+    public enum KeyCode { Escape = 27 }
+
+    /// <summary>Keys only: a key given to StandIn.Key is down for the next frame.</summary>
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
     }
 
     public static class Time

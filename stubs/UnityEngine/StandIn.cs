@@ -1,6 +1,6 @@
 // NOT a Unity API: the control surface of this Unity stand-in, for the host (host/) and the tests.
 // Settings (what Unity's player would know), the frame loop, the scene's roots, input as Unity's
-// EventSystem delivers it, the screen as text, and the Android bridge's side.
+// EventSystem delivers it, keys, the screen as text, and the Android bridge's side.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -114,6 +114,9 @@ namespace UnityEngine
             if (!Pointer.Reachable(go)) return false;
             return Pointer.Tap(go);
         }
+
+        /// <summary>A key pressed for one frame: Input.GetKeyDown(key) holds during the next Frame().</summary>
+        public static void Key(KeyCode key) { Input.down.Add(key); }
 
         /// <summary>
         /// A drag from the object at path by (dx, dy) in one move: begin drag, drag and end drag

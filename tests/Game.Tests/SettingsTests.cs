@@ -114,4 +114,51 @@ public class SettingsTests
             Assert.Empty(StandIn.Errors);
         }
     }
+
+    [Fact]
+    public void BackKeyAsksToQuit()
+    {
+        const string Quit = "bottomCanvas/QuitGamePnael/";
+        using (var play = new Play())
+        {
+            play.Login();
+            for (int i = 0; i < 2; i++)
+            {
+                StandIn.Key(KeyCode.Escape);
+                play.Frame();
+            }
+            Transform bottom = GameObject.Find("bottomCanvas").transform;
+            Assert.Equal(2, bottom.childCount);
+            play.Tap(Quit + "content/btnCancel");
+            Assert.Equal(1, bottom.childCount);
+            Assert.False(StandIn.HasQuit);
+
+            StandIn.Key(KeyCode.Escape);
+            play.Frame();
+            play.Tap(Quit + "content/btnSave");
+            Assert.True(StandIn.HasQuit);
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
+    public void RebirthCreatesANewCharacter()
+    {
+        using (var play = new Play())
+        {
+            play.Login();
+            play.Tap(Lobby + "top_panel/bg/Image");
+            play.Tap(Settings + "btnReincarnation");
+            play.Tap("UIManager/AlertView/content/btnOK");
+            play.Until(() => StandIn.Find("Canvas/create_panel/nameInput") != null, "the create-player form");
+            Assert.Null(play.Seeded());
+
+            play.Type("Canvas/create_panel/nameInput", "新侠客");
+            play.Tap("Canvas/create_panel/btn_confirm");
+            play.Until(() => Play.Text(Lobby + "top_panel/PlayerName") == "新侠客", "the new character's lobby");
+            Assert.Single(play.Seeded().members);
+            Assert.Single(Play.Data.memberMap);
+            Assert.Empty(StandIn.Errors);
+        }
+    }
 }
