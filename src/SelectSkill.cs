@@ -76,10 +76,11 @@ public class SelectSkill : GsUIForm
         int pos = int.Parse(param[4]);			  // 1-武学;2-战斗武学
         int code = int.Parse(param[5]);			  // 武学编码
         Singleton<GsGameData>.Instance.gamenet.SendChangeSkillPos(skillId, cmd, newSkillType, pos, code);
-        // skillType is set before the server replies, so onRecvChangeSkill and addCurSkillItem
-        // read the requested action. A value of 0 means unload, and after an unload the top item
-        // stays empty.
+        // skillType and lastCode are set before the server replies, so onRecvChangeSkill and
+        // addCurSkillItem read the requested action and skill. A skillType of 0 means unload, and
+        // after an unload the top item stays empty.
         skillType = cmd == 0 ? 0 : newSkillType;
+        lastCode = code;
     }
 
     // 获得技能
@@ -87,8 +88,7 @@ public class SelectSkill : GsUIForm
     {
         zMember mySelf = Singleton<GsGameData>.Instance.memberMap[0];
         // lastCode selects the table: codes above 12 are read from skillData, and 12 or below from
-        // zcSkillData. It holds the code set by the last addCurSkillItem, so this handler relies
-        // on the top item having been built before the reply arrives.
+        // zcSkillData. It holds the code of the skill the last onChangeSkill named.
         zSkill skill = lastCode > 12 ? Singleton<GsGameData>.Instance.skillData[lastCode] : Singleton<GsGameData>.Instance.zcSkillData[lastCode];
         if (this.skillType == 0) {
             skill.used = false;
@@ -129,8 +129,8 @@ public class SelectSkill : GsUIForm
     // 顶部加载当前技能
     public void addCurSkillItem()
     {
-        // lastCode is cleared along with the old item, so it only refers to a skill that is
-        // currently displayed.
+        // lastCode is cleared along with the old item; onChangeSkill sets it to the skill that a
+        // change names.
         if (curSkill != null)
         {
             Destroy(curSkill);
