@@ -465,7 +465,7 @@ public class PlayerStorage : GsUIForm
             if (Singleton<GsResourceManager>.Instance.iconMap.ContainsKey(temp_sprite))
             {
 
-                temp_icon.sprite = Singleton<GsResourceManager>.Instance.iconMap["DJ0006"];
+                temp_icon.sprite = Singleton<GsResourceManager>.Instance.iconMap[temp_sprite];
                 temp_icon.gameObject.SetActive(true);
 
                 temp_box.sprite = Singleton<GsResourceManager>.Instance.iconMap["rata_000" + temp_qua + "_1"];

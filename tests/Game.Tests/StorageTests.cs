@@ -71,6 +71,7 @@ public class StorageTests
             string skillBag = Cangku + "content/SkillBagPanel(Clone)/";
             Assert.Equal("2/50", Play.Text(skillBag + "bottom/num"));
             Assert.NotNull(StandIn.Find(skillBag + "scrollView/content/skill_1/obj/icon"));
+            Assert.Equal("DJ260502", StandIn.Find(skillBag + "scrollView/content/skill_1/obj/icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
             Assert.Null(StandIn.Find(skillBag + "scrollView/content/skill_2/obj/icon"));
 
             play.Tap(Cangku + "top/btn_panel/btn_3");
