@@ -19,9 +19,9 @@ public class PageView : MonoBehaviour,IEndDragHandler,IDragHandler
     public void OnEndDrag(PointerEventData eventData)
     {
         // The content is 1080 wide per page, with pages at x = 0, -1080 and -2160. The drag snaps
-        // to the nearer page. For example, x = -1300 has a remainder under 540, so floor gives -2,
-        // which then becomes page 2.
-        float left = Mathf.Abs(rectTransform.localPosition.x % 1080) < 540 ? Mathf.Max(-2, Mathf.Floor(rectTransform.localPosition.x / 1080)) : Mathf.CeilToInt(rectTransform.localPosition.x / 1080);
+        // to the nearer page. For example, x = -1300 has a remainder under 540, so ceil gives -1,
+        // which then becomes page 1; a drag past page 0 (x above 0) stays on page 0.
+        float left = Mathf.Abs(rectTransform.localPosition.x % 1080) < 540 ? Mathf.Clamp(Mathf.CeilToInt(rectTransform.localPosition.x / 1080), -2, 0) : Mathf.Max(-2, Mathf.Floor(rectTransform.localPosition.x / 1080));
         curPage = (int)Mathf.Abs(left);
         changePage(curPage);
     }

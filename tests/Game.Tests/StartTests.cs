@@ -47,6 +47,9 @@ public class StartTests
             play.Tap(Play.LoginForm + "/btn_register");
             play.Until(() => StandIn.Find(Create + "lifeView") != null, "the create-player form");
             play.Frame();
+            StandIn.Drag(Create + "lifeView", -100, 0);
+            play.Wait(1);
+            Assert.Null(StandIn.Find(Create + "lifeView/btn_up"));
             play.Tap(Create + "lifeView/btn_down");
             play.Wait(1);
             play.Tap(Create + "lifeView/btn_down");
