@@ -257,7 +257,7 @@ public class EquipmentSelect: GsUIForm
         {
             case 2:
                 text_l3.text = "会心:" + equipCfg.crit;
-                text_r2.text = "命中:" + equipCfg.dodge;
+                text_r2.text = "命中:" + equipCfg.hit;
                 text_r3.text = "卸力:" + equipCfg.unload;
                 break;
             case 3:

@@ -159,6 +159,17 @@ public class CharacterTests
     }
 
     [Fact]
+    public void ARingInTheChoiceShowsItsHitRate()
+    {
+        using (var play = Open())
+        {
+            play.Tap(Slots + "item_2/img_2");
+            Assert.Equal("命中:0", Play.Text(Forms + "equipSelectPanel/bottom/scrollView/content/equipItem_210/text_3"));
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
     public void ChangingAWornPieceSendsTheOldOneToTheBag()
     {
         using (var play = Open())
