@@ -545,7 +545,7 @@ public class QiaoJiangPanel : GsUIForm
     {
         TweenCallback back = this.completeSycAnima;
         // -1800° is five full turns over 4 s.
-        outCircle.DOLocalRotate(new Vector3(0, 0, -1800), 4, RotateMode.Fast).SetEase(Ease.InOutCirc).OnComplete(back);
+        outCircle.DOLocalRotate(new Vector3(0, 0, -1800), 4, RotateMode.FastBeyond360).SetEase(Ease.InOutCirc).OnComplete(back);
     }
 
     private void completeSycAnima()

@@ -50,6 +50,7 @@ public class ArtisanTests
 
             int pieces = Play.Data.equipmentList.Count;
             play.Tap(Making + "btnManufacture");
+            play.Until(() => StandIn.Find(Making + "outCircle").transform.localEulerAngles.z != 0, "the outer circle turning");
             play.Until(() => Play.Shows("合成成功"), "the crafting");
             Assert.Equal(95000, Play.Data.GameProperty.GetIntValue("silver"));
             Assert.Equal("95000", Play.Text("Canvas/container/shouye_panel/shouyeContainer/top_panel/bg/sliverText"));
