@@ -233,9 +233,7 @@ public class EquipmentStrength:GsUIForm
 		}
 		if(equipCfg.critchance > 0){			
 			if(level > 0){
-				// critchance/1000 is integer division here, so the fraction is lost before
-				// scaling: 12345 becomes 12, then 12 × 0.21 = 2.52 at level 2.
-				AddProText ("会心倍率:",equipCfg.critchance/1000d + "%", "(+"+(equipCfg.critchance/1000 * (Mathf.Pow(1.1f,level) - 1)).ToString(".###")+"%)");
+				AddProText ("会心倍率:",equipCfg.critchance/1000d + "%", "(+"+(equipCfg.critchance/1000d * (Mathf.Pow(1.1f,level) - 1)).ToString(".###")+"%)");
 			}
 			else{
 				AddProText ("会心倍率:",equipCfg.critchance/1000d +"%", string.Empty);
