@@ -348,7 +348,7 @@ public class EquipmentSelect: GsUIForm
         switch (equipCfg.weapontype)
         {
             case 1:
-                text_r2.text = "会心倍率:" + equipCfg.critchance;
+                text_r2.text = "会心倍率:" + (equipCfg.critchance / 1000f) + "%";
                 break;
             case 2:
                 text_r2.text = "命中:" + equipCfg.hit;
