@@ -105,8 +105,7 @@ public class Reincarn : GsUIForm
             Singleton<UIManager>.Instance.ShowAlertView("确认花费" + (member.level / 100) * 100000 + "银两进行(" + (member.level / 100) + "重)炼体?", "提示", (go2) =>
             {
 
-                // The check is strictly greater, so holding exactly the cost leads to "银两不足".
-                if (Singleton<GsGameData>.Instance.GameProperty.GetIntValue("silver") > (member.level / 100) * 100000)
+                if (Singleton<GsGameData>.Instance.GameProperty.GetIntValue("silver") >= (member.level / 100) * 100000)
                 {
 
                     // The tier is raised locally before the request goes out, so the new panel and

@@ -502,7 +502,7 @@ public class CharacterTests
             hero.FindMember(101).reincarnation = 1;
             hero.FindMember(102).level = 100;
             hero.FindMember(102).reincarnation = 1;
-            hero.silver = 200000;
+            hero.silver = 199999;
             hero.acer = 40;
         }))
         {
