@@ -42,6 +42,7 @@ public class PlayerStorage : GsUIForm
     void Start()
     {
         OnCreateEquipPanel();
+        currPanelId = 1;
         if (!Singleton<GsGameData>.Instance.recvOfflineMember)
         {
             Singleton<GsGameData>.Instance.gamenet.SendGetPlayerMember();
