@@ -33,6 +33,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         // moves.
         m_DraggingIcon.transform.SetSiblingIndex(20);
         if (dragOnSurfaces) m_DraggingPlane = transform as RectTransform;
+        else m_DraggingPlane = transform.root as RectTransform;
 
         SetDraggedPosition(eventData);
     }
