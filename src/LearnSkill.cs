@@ -135,8 +135,11 @@ public class LearnSkill : GsUIForm
         // mppercent is a fraction, so 0.05 shows as "5%".
         mpText.text = "消耗内力:" + mp + " + 当前内力" + mppercent *100 + "%";
 
-        // A new icon is created on every call and none are removed, so repeated updates stack
-        // icons in the same slot.
+        // The icon of an earlier call is removed, so the slot shows one icon.
+        foreach (Transform oldItem in skillInfoPanel.Find("skillIcon"))
+        {
+            Destroy(oldItem.gameObject);
+        }
         GameObject skillItem = Instantiate(Resources.Load("Prefabs/Skill/skillIcon")) as GameObject;
         skillItem.transform.SetParent(skillInfoPanel.Find("skillIcon"), false);
         Image icon = skillItem.transform.Find("obj/icon").GetComponent<Image>();
