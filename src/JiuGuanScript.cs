@@ -137,6 +137,7 @@ public class JiuGuanScript : GsUIForm {
                 npcs[i].GetChild(4).name += "_" + ((int)myjson[i]["id"]);
             } else {
                 npcs[i].GetChild(4).GetComponent<Image>().color = new Color(0f, 1f, 1f);
+                EventTriggerListener.Get(npcs[i].GetChild(4).gameObject).onClick = null;
             }
             yield return null;
         }
@@ -145,6 +146,10 @@ public class JiuGuanScript : GsUIForm {
 
     public void OnClickInfo(GameObject go){
         string[] str = go.name.Split('_');
+        // A slot has no member before the list has loaded it, or when fewer than three are offered.
+        if (members[int.Parse(str[1]) - 1] == null) {
+            return;
+        }
         memberList.Clear();
         // The clicked slot is 1-based in the name, so 1 is subtracted to index members.
         memberList.Add(members[int.Parse(str[1]) - 1]);

@@ -98,6 +98,23 @@ public class TavernTests
     }
 
     [Fact]
+    public void CardTappedBeforeItsCandidateShowsOpensNothing()
+    {
+        using (var play = new Play())
+        {
+            play.Login();
+            play.Tap(Lobby);
+            play.Tap(Tavern + "npc_3");
+            Assert.Null(StandIn.Find(Tavern + "FriendsInfo"));
+            Assert.Empty(StandIn.Errors);
+
+            RecruitButton(play, 3);
+            play.Tap(Tavern + "npc_3");
+            Assert.Equal(play.Seeded().recruits[2].nickname, Play.Text(Tavern + "FriendsInfo/scrollView/scrollContent/property/name_text"));
+        }
+    }
+
+    [Fact]
     public void CandidateDetailShowsItsStats()
     {
         using (var play = new Play())
