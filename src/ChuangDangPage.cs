@@ -615,13 +615,13 @@ public class ChuangDangPage : GsUIForm
                 this.myMap.Add(maxId + i, item);
             }
             // Drops the two oldest nodes so the window stays at ten. For example, maxGroup 6 adds
-            // keys 11 and 12 and removes 3 and 4.
-            if (this.myMap.ContainsKey(maxGroup * 2 - 9))
+            // keys 11 and 12 and removes 1 and 2.
+            if (this.myMap.ContainsKey(maxGroup * 2 - 11))
             {
-                Destroy(this.myMap[maxGroup * 2 - 9]);
-                Destroy(this.myMap[maxGroup * 2 - 8]);
-                this.myMap.Remove(maxGroup * 2 - 9);
-                this.myMap.Remove(maxGroup * 2 - 8);
+                Destroy(this.myMap[maxGroup * 2 - 11]);
+                Destroy(this.myMap[maxGroup * 2 - 10]);
+                this.myMap.Remove(maxGroup * 2 - 11);
+                this.myMap.Remove(maxGroup * 2 - 10);
             }
 
         }

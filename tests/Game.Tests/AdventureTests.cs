@@ -161,6 +161,34 @@ public class AdventureTests
     }
 
     [Fact]
+    public void ClearedChapterMovesTheMapWindowOn()
+    {
+        using (var play = new Play(s =>
+        {
+            Player hero = s.World.FindAccount("hero").player;
+            hero.maxwarcode = hero.lastwarcode = 10024;
+            hero.pass_num = 3;
+            hero.stat = new Stat { type1num = 3, type2num = 1, type3num = 1, groupid = 4 };
+        }))
+        {
+            play.Login();
+            // Six chapters: the three of the tables again as chapters 4 to 6.
+            foreach (var b in Play.Data.barrierCfgMap.Values.ToList())
+            {
+                Play.Data.barrierCfgMap.Add(b.code + 18, new Assets.Scripts.Game.Framework.zBarrier { code = b.code + 18, groupid = b.groupid + 3, name = b.name, icon = b.icon, pass_num = b.pass_num, type = b.type });
+                Play.Data.barrierGroupCfgMap[b.groupid + 3] = Play.Data.barrierGroupCfgMap[b.groupid];
+            }
+            play.Tap("bottomCanvas/bottom_panel/bottom_main/btn_chuangdang");
+            play.Until(() => StandIn.Find(Map + "12") != null, "chapter 6 on the map");
+            play.Frame();
+            Transform content = StandIn.Find(Map.TrimEnd('/')).transform;
+            Assert.Equal(Enumerable.Range(3, 10).Reverse().Select(k => k.ToString()), Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name));
+            Assert.Equal(10025, Play.Data.GameProperty.GetIntValue("maxwarcode"));
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
     public void StageNeedsChivalryAndACooldown()
     {
         using (var play = Open(hero => hero.chivalrous = 10))
