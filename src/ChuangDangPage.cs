@@ -825,8 +825,10 @@ public class ChuangDangPage : GsUIForm
         {
             num = -1;
         }
-        // Each call moves the panel by moveY up or down over half a second from its current
-        // position. Calls must alternate direction to stay balanced.
+        // Each call moves the panel by moveY up or down over half a second from where the previous
+        // move ends (a move still running is finished first). Calls must alternate direction to
+        // stay balanced.
+        form.DOKill(true);
         form.DOLocalMove(new Vector3(form.localPosition.x, form.localPosition.y + this.moveY * num, form.localPosition.z), 0.5f, false).SetEase(Ease.OutCubic);
     }
 

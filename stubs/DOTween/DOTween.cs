@@ -2,7 +2,8 @@
 // Each tween moves its value from the value at its start (after its delay) to the end value over
 // its duration, eased, as the stand-in's frames run (registered through StandIn.TweenUpdate), with
 // loops (Restart, Yoyo, Incremental) and OnComplete at the end. A tween whose target is destroyed
-// stops without completing.
+// stops without completing; DOKill stops a target's tweens, setting their end values first when
+// asked to complete them.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -60,6 +61,17 @@ namespace DG.Tweening
             else apply(Easing.Apply(ease, fraction));
         }
 
+        /// <summary>Stops the tween, first setting its end value when complete is set.</summary>
+        internal void Kill(bool complete)
+        {
+            if (complete && active)
+            {
+                if (!started) { started = true; startup(); }
+                Complete();
+            }
+            active = false;
+        }
+
         void Complete()
         {
             Set(Math.Max(loops, 1) - 1, 1);
@@ -84,6 +96,16 @@ namespace DG.Tweening
         {
             tweens.Add(t);
             return t;
+        }
+
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            int killed = 0;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.active && ReferenceEquals(t.target, target)) { t.Kill(complete); killed++; }
+            }
+            return killed;
         }
 
         static void Step(float dt)
@@ -163,6 +185,12 @@ namespace DG.Tweening
         static float Snap(float v, bool snapping) { return snapping ? (float)Math.Round(v) : v; }
 
         static Vector3 Snap(Vector3 v, bool snapping) { return new Vector3(Snap(v.x, snapping), Snap(v.y, snapping), Snap(v.z, snapping)); }
+
+        /// <summary>Stops the target's tweens (completing them first when complete is set); returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
