@@ -68,8 +68,8 @@ public class Wulin : GsUIForm{
             {
                 DateTime tempTime = currentTime.AddDays(1);
                 nextTime = new DateTime(tempTime.Year, tempTime.Month, tempTime.Day, 22, 0, 0);
-                // Day digit is fixed: Friday is always "01" even when fewer than 24 hours remain,
-                // with the rest in hours and minutes.
+                // setFlashTime below sets the day digit from the hours left: "00" once fewer than
+                // 24 hours remain.
                 tday.text = "01";
             }
             else
@@ -79,10 +79,10 @@ public class Wulin : GsUIForm{
             }
             
             System.TimeSpan leftTimeSpan = nextTime.Subtract(currentTime);
-            // Hours excludes whole days, e.g. Friday 20:30 gives 1 day 1:30, shown as 01 / 1 / 30.
-            setFlashTime(leftTimeSpan.Hours, leftTimeSpan.Minutes);
+            // Hours include whole days, e.g. Friday 20:30 gives 25:30, shown as 01 / 1 / 30.
+            setFlashTime((int)leftTimeSpan.TotalHours, leftTimeSpan.Minutes);
 
-            remainHour = leftTimeSpan.Hours;
+            remainHour = (int)leftTimeSpan.TotalHours;
             remainMimute = leftTimeSpan.Minutes;
             remainSeconds = leftTimeSpan.Seconds;
 
@@ -101,7 +101,8 @@ public class Wulin : GsUIForm{
 
     void setFlashTime(int hour,int minute)
     {
-        thour.text = hour.ToString();
+        tday.text = (hour / 24).ToString("00");
+        thour.text = (hour % 24).ToString();
         tminute.text = minute.ToString();
     }
 
