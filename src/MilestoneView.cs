@@ -160,14 +160,13 @@ public class MilestoneView : GsUIForm
 
 
         // The slider fraction is claimed count divided by the number of sub cells. For example, 3
-        // of 4 gives 0.75 and 75%. With no sub cells the division is by zero, so the value ends up
-        // NaN or infinity.
+        // of 4 gives 0.75 and 75%. With no sub cells it is 0.
         float postCount = Singleton<GsGameData>.Instance.MilePostCount.ContainsKey(groupId) ? Singleton<GsGameData>.Instance.MilePostCount[groupId] : 0;
 
         Slider planecount = topCell.transform.Find("Slider").GetComponent<Slider>();
-        planecount.value = postCount / itemObjects.Count;
+        planecount.value = itemObjects.Count > 0 ? postCount / itemObjects.Count : 0;
        
-        int percent=Mathf.RoundToInt(postCount / itemObjects.Count*100);
+        int percent=itemObjects.Count > 0 ? Mathf.RoundToInt(postCount / itemObjects.Count*100) : 0;
         // The label is capped at 100% because the count can be more than the number of cells.
         if (percent > 100) percent = 100;
         topCell.transform.Find("Slider/Text").GetComponent<Text>().text = percent + "%";
@@ -182,10 +181,12 @@ public class MilestoneView : GsUIForm
 
     /// <summary>
     /// Buttons whose key has no entry in milePostMap keep the sprite the caller set and get no
-    /// handler.
+    /// handler. The top button is reused across groups, so its label and handler are cleared first.
     /// </summary>
     private void setupGetBtn(Button btn,string postKey)
     {
+        btn.transform.Find("Text").GetComponent<Text>().text = string.Empty;
+        EventTriggerListener.Get(btn.gameObject).onClick = null;
         if (Singleton<GsGameData>.Instance.milePostMap.ContainsKey(postKey))
         {
             zMilePost post = Singleton<GsGameData>.Instance.milePostMap[postKey];

@@ -59,6 +59,23 @@ public class MilestoneTests
     }
 
     [Fact]
+    public void GroupRewardShowsClaimedForItsOwnGroupOnly()
+    {
+        using (var play = new Play(server => server.World.FindAccount("hero").player.mileposts.AddRange(new[] { 101, 102, 103, 104, 202, 203, 204 })))
+        {
+            play.Login();
+            Open(play);
+            Assert.Equal("已领取", Play.Text(View + "topPanel/btn_get/Text"));
+
+            OpenGroup(play, 2, "7/6");
+            Transform top = StandIn.Find(View + "topPanel").transform.GetChild(0);
+            Assert.Equal("201_2", top.name);
+            Assert.Equal("", top.Find("Text").GetComponent<Text>().text);
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
     public void ReachedMilestoneRewardIsClaimedOnce()
     {
         using (var play = new Play())
