@@ -61,12 +61,14 @@ public class AnimalAnimation : MonoBehaviour {
             {
                 _speed = AverageSpeed;
             }            
-            // Only skips when this frame's delta exceeds the stored tick plus speed; otherwise it
-            // advances one sprite per frame.
-            if (_tick + _speed < Time.deltaTime)
+            // The tick gathers the time the current sprite has shown; the next sprite comes once it
+            // reaches the delay, and the tick starts again with this frame.
+            if (_tick < _speed)
             {
+                _tick += Time.deltaTime;
                 return;
             }
+            _tick = Time.deltaTime;
             _currIndex++;
             // Wraps to the first sprite, so sprites must not be empty or this indexing throws.
             if(_currIndex>= sprites.Length)
