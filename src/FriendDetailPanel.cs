@@ -48,7 +48,7 @@ public class FriendDetailPanel : GsUIForm {
     private Image selecImg;
     private float select_x;
     private int select_Idx;
-    private int currSelectId;
+    private int currSelectId = -1;
 
     Dictionary<int, GameObject> memberHeadMap;
     Dictionary<int, GameObject> equipItemMap;
@@ -151,8 +151,8 @@ public class FriendDetailPanel : GsUIForm {
          // 请求弟子装备
         Singleton<GsGameData>.Instance.gamenet.SendGetMemberEquip(members[select_Idx].id);
 
-        // currSelectId starts at 0 while no headBox is lit. Tapping member 0 first therefore
-        // returns here and never highlights it.
+        // currSelectId starts at -1 while no headBox is lit, so the first tap on any member
+        // highlights it.
         if (currSelectId == select_Idx){ return; }    
         currSelectId = select_Idx;
         // Hides all five highlight frames, then shows only the selected one.
