@@ -119,10 +119,11 @@ public class Wulin : GsUIForm{
             {
                 remainMimute = 59;
                 remainHour -= 1;
-                // Past zero hours the countdown stops and sign-up gives way to replay; minutes are
-                // reset to 0 for the last display.
+                // Past zero hours the countdown stops and sign-up gives way to replay; hours and
+                // minutes are reset to 0 for the last display.
                 if (remainHour < 0)
                 {
+                    remainHour = 0;
                     remainMimute = 0; 
                     CancelInvoke("CountDown");
                     btnbaoming.gameObject.SetActive(false);
