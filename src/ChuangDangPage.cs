@@ -615,13 +615,13 @@ public class ChuangDangPage : GsUIForm
                 this.myMap.Add(maxId + i, item);
             }
             // Drops the two oldest nodes so the window stays at ten. For example, maxGroup 6 adds
-            // keys 11 and 12 and removes 3 and 4.
-            if (this.myMap.ContainsKey(maxGroup * 2 - 9))
+            // keys 11 and 12 and removes 1 and 2.
+            if (this.myMap.ContainsKey(maxGroup * 2 - 11))
             {
-                Destroy(this.myMap[maxGroup * 2 - 9]);
-                Destroy(this.myMap[maxGroup * 2 - 8]);
-                this.myMap.Remove(maxGroup * 2 - 9);
-                this.myMap.Remove(maxGroup * 2 - 8);
+                Destroy(this.myMap[maxGroup * 2 - 11]);
+                Destroy(this.myMap[maxGroup * 2 - 10]);
+                this.myMap.Remove(maxGroup * 2 - 11);
+                this.myMap.Remove(maxGroup * 2 - 10);
             }
 
         }
@@ -825,8 +825,10 @@ public class ChuangDangPage : GsUIForm
         {
             num = -1;
         }
-        // Each call moves the panel by moveY up or down over half a second from its current
-        // position. Calls must alternate direction to stay balanced.
+        // Each call moves the panel by moveY up or down over half a second from where the previous
+        // move ends (a move still running is finished first). Calls must alternate direction to
+        // stay balanced.
+        form.DOKill(true);
         form.DOLocalMove(new Vector3(form.localPosition.x, form.localPosition.y + this.moveY * num, form.localPosition.z), 0.5f, false).SetEase(Ease.OutCubic);
     }
 
