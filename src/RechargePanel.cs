@@ -106,9 +106,8 @@ public class RechargePanel : GsUIForm {
                 return;
             }
 
-            // Reads exactly six entries from payItemList, so a list with between one and five
-            // entries throws here.
-            for (int i = 0; i < 6; i++)
+            // Reads at most six entries from payItemList.
+            for (int i = 0; i < 6 && i < Singleton<GsGameData>.Instance.payItemList.Count; i++)
             {
                 zPayItemCfg cfg = Singleton<GsGameData>.Instance.payItemCfg[int.Parse(Singleton<GsGameData>.Instance.payItemList[i])];
                 int place = cfg.place;
@@ -136,7 +135,7 @@ public class RechargePanel : GsUIForm {
 
     /// <summary>
     /// Fraction of the way from the current level's threshold to the next one, read from the config
-    /// entries at vip - 1 and vip + 1.
+    /// entries at vip and vip + 1.
     /// </summary>
     private float getSliderValue(int vip)
     {
@@ -145,7 +144,7 @@ public class RechargePanel : GsUIForm {
         int tolLowMoney = 0;
         if (vip > 0)
         {
-            tolLowMoney = Singleton<GsGameData>.Instance.vipConfigCfgs[vip - 1].tolmoney;
+            tolLowMoney = Singleton<GsGameData>.Instance.vipConfigCfgs[vip].tolmoney;
         }
         //充值总和
         float factMoney = Singleton<GsGameData>.Instance.GameProperty.GetIntValue("tolmoney");

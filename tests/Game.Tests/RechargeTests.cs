@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -23,7 +24,7 @@ public class RechargeTests
             Assert.Equal("980", Play.Text(Cells + "3/acer"));
             Assert.Equal("2", Play.Text(Panel + "infoPanel/vipText"));
             Assert.Equal("3", Play.Text(Panel + "topPanel/nextVipText"));
-            Assert.Equal("56%", Play.Text(Panel + "topPanel/Slider/Text"));
+            Assert.Equal("20%", Play.Text(Panel + "topPanel/Slider/Text"));
             Assert.Equal("1.商店购物享受九五折\n2.每日可领取银两\n", Play.Text(Panel + "infoPanel/scrollView/vipInfo"));
 
             // the billing plugin answers unpaid: nothing changes
@@ -46,6 +47,20 @@ public class RechargeTests
             Assert.Equal("4", Play.Text(Panel + "topPanel/nextVipText"));
             Assert.Equal(3, Play.Text(Panel + "infoPanel/scrollView/vipInfo").Split('\n').Length - 1);
             Assert.Equal(1480, play.Server.World.FindAccount("hero").player.acer);
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
+    public void FewerThanSixPayItemsFillTheirCells()
+    {
+        using (var play = new Play(server => server.SetTable("payitem", "2",
+            File.ReadAllText(Path.Combine(server.Tables.Dir, "payitem.txt")).Replace("{\"code\":1005,\"acer\":3280,\"amount\":328,\"icon\":5,\"place\":5},", ""))))
+        {
+            play.Login();
+            play.Tap(Lobby + "scrollView/btn_recharge");
+            play.Until(() => Play.Text(Cells + "6/acer") == "888", "the pay items");
+            Assert.Equal("1980", Play.Text(Cells + "4/acer"));
             Assert.Empty(StandIn.Errors);
         }
     }
