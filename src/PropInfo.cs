@@ -64,13 +64,14 @@ public class PropInfo : MonoBehaviour
     void OnChange()
     {
         // Only digit-only text is clamped. Empty or non-digit text just shows a message and stays
-        // in the box, so the int.Parse calls in the click handlers can throw on it.
+        // in the box.
         Regex r = new Regex(@"^\d+$");
         if (r.IsMatch(select_num.text))
         {
-            // Caps the typed count at the stack size. With 5 held, typing 9 turns into 5. Zero
-            // passes through unchanged.
-            if (int.Parse(select_num.text) > prop.num)
+            // Caps the typed count at the stack size. With 5 held, typing 9 (or a number too long
+            // for an int) turns into 5. Zero passes through unchanged.
+            int num;
+            if (!int.TryParse(select_num.text, out num) || num > prop.num)
             {
                 select_num.text = prop.num.ToString();
             }
@@ -125,7 +126,12 @@ public class PropInfo : MonoBehaviour
 
     public void OnClickSell(GameObject go)
     {
-        int num = int.Parse(select_num.text);
+        int num;
+        if (!int.TryParse(select_num.text, out num))
+        {
+            UIManager.Instance.TestShowMessage(transform, "请输入数字");
+            return;
+        }
         uProp prop = GsGameData.Instance.propList[currentindex];
        
         // The same request serves both actions. The last argument is 2 for sell and 1 for use.
@@ -145,7 +151,12 @@ public class PropInfo : MonoBehaviour
 
     public void OnClickUse(GameObject go)
     {
-        int num = int.Parse(select_num.text);
+        int num;
+        if (!int.TryParse(select_num.text, out num))
+        {
+            UIManager.Instance.TestShowMessage(transform, "请输入数字");
+            return;
+        }
         uProp prop = GsGameData.Instance.propList[currentindex];
         // index is read but not used afterwards.
         int index = GsGameData.Instance.propCfgMap[prop.code].property;
@@ -177,8 +188,10 @@ public class PropInfo : MonoBehaviour
     //减
     public void OnClickSubtract(GameObject go)
     {
-        int currentNum = int.Parse(select_num.text);
-        // Keeps the count at least 1. A count of 1 or less is reset to 1.
+        int currentNum;
+        int.TryParse(select_num.text, out currentNum);
+        // Keeps the count at least 1. A count of 1 or less, or one that is not a number, is reset
+        // to 1.
         if (currentNum > 1)
         {
             select_num.text = (currentNum - 1).ToString();
@@ -194,10 +207,11 @@ public class PropInfo : MonoBehaviour
     public void OnClickAdd(GameObject go)
     {
 
-        int currnetNum = int.Parse(select_num.text);
+        int currnetNum;
+        int.TryParse(select_num.text, out currnetNum);
         uProp prop = GsGameData.Instance.propList[currentindex];
         // Keeps the count at most the stack size. A count already above it is pulled back to
-        // prop.num.
+        // prop.num; one that is not a number becomes 1.
         if (currnetNum < prop.num)
         {
             select_num.text = (currnetNum + 1).ToString();

@@ -372,6 +372,16 @@ public class StorageTests
             Assert.Equal("1", Count());
             play.Type(PropInfo + "select_num", "x");
             Assert.Equal("请输入数字", Play.Text("bottomCanvas/propInfo(Clone)/toast/Text"));
+            play.Tap(PropInfo + "select_num/btn_min");
+            Assert.Equal("1", Count());
+            play.Type(PropInfo + "select_num", "99999999999");
+            Assert.Equal("6", Count());
+            play.Type(PropInfo + "select_num", "");
+            play.Tap(PropInfo + "btnSell");
+            Assert.NotNull(StandIn.Find(PropInfo));
+            play.Wait(1);
+            Assert.Equal(6, Held(260101));
+            Assert.Empty(StandIn.Errors);
         }
     }
 
@@ -383,6 +393,10 @@ public class StorageTests
             play.Tap(Cangku + "top/btn_panel/btn_4");
             play.Tap(ItemBag + "prop_8");
             Assert.Equal("<color=#00FF00>侠义令</color>", Play.Text(PropInfo + "itemName"));
+            play.Type(PropInfo + "select_num", "");
+            play.Tap(PropInfo + "btnUse");
+            Assert.NotNull(StandIn.Find(PropInfo));
+            play.Type(PropInfo + "select_num", "1");
             play.Tap(PropInfo + "btnUse");
             play.Until(() => Play.Shows("获得30点侠义值") && Play.Text(ItemBag + "prop_8/obj/num") == "1", "the token used");
             Assert.Equal(130, Play.Data.GameProperty.GetIntValue("chivalrous"));
