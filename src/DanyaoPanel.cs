@@ -137,18 +137,23 @@ public class DanyaoPanel : GsUIForm {
     /// 丹药使用
     /// </summary>
     public void OnClickUse(){
-        // The count is not checked for a selected item here; OnChangeValue keeps it between 1 and
-        // the stack size once one is chosen.
-        int value = int.Parse(useNum.text);
+        if (currentProp == null) {
+            Singleton<UIManager>.Instance.TestShowMessage(transform, "请先选择丹药");
+            return;
+        }
+        // OnChangeValue keeps the count between 1 and the stack size once an item is chosen;
+        // non-numeric text is left as typed and nothing is used.
+        int value;
+        if (!int.TryParse(useNum.text, out value)) { return; }
         //丹药使用
         Singleton<GsGameData>.Instance.gamenet.SendSellProp(currentProp.code,value,1,memberid,completeUse);
     }
 
     public void OnChangeValue(){
         int num;
-        // Non-numeric text is left as typed; otherwise the value is clamped to 1..stack size, so a
-        // stack of 5 turns 9 into 5 and 0 into 1.
-        if (!int.TryParse(useNum.text, out num)) { return; }
+        // Non-numeric text, or any text before an item is chosen, is left as typed; otherwise the
+        // value is clamped to 1..stack size, so a stack of 5 turns 9 into 5 and 0 into 1.
+        if (currentProp == null || !int.TryParse(useNum.text, out num)) { return; }
         if (num > currentProp.num) { num = currentProp.num; }
         if (num <= 0) { num = 1; }
         useNum.text = num.ToString();
@@ -158,7 +163,8 @@ public class DanyaoPanel : GsUIForm {
     /// </summary>
     public void OnClickReduce(){
         if(currentProp != null){
-            int num = int.Parse(useNum.text);
+            int num;
+            int.TryParse(useNum.text, out num);
             num --;
             if (num <= 0) { num = 1; }
             useNum.text = num.ToString();
@@ -172,7 +178,8 @@ public class DanyaoPanel : GsUIForm {
     /// </summary>
     public void OnClickAdd(){
         if (currentProp != null) {
-            int num = int.Parse(useNum.text);
+            int num;
+            int.TryParse(useNum.text, out num);
             num++;
             if (num > currentProp.num) { num = currentProp.num; }
             useNum.text = num.ToString();
@@ -193,6 +200,7 @@ public class DanyaoPanel : GsUIForm {
             currentProp.num -= num;
         }
         ShowCurrentItem();
+        StopAllCoroutines();
         StartCoroutine(LoadAllDanyao());
     }
 
