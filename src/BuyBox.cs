@@ -131,8 +131,12 @@ public class BuyBox : MonoBehaviour {
     /// </summary>
     public void OnEquip(GameObject go)
     {
-        // Throws FormatException if the field is empty or not a number.
-        int num = int.Parse(buy_num.text);
+        int num;
+        // An empty field, a non-number or a count below 1 is ignored, as the minus button does.
+        if (!int.TryParse(buy_num.text, out num) || num < 1)
+        {
+            return;
+        }
         string[] b = currentObj.name.Split('_');
         int sum = GetExpandNum(cangkuNum, num, "equip");
         if (count >= sum)
@@ -161,7 +165,11 @@ public class BuyBox : MonoBehaviour {
     /// </summary>
     public void OnSkill(GameObject go)
     {
-        int num = int.Parse(buy_num.text);
+        int num;
+        if (!int.TryParse(buy_num.text, out num) || num < 1)
+        {
+            return;
+        }
         string[] b = currentObj.name.Split('_');
         int sum = GetExpandNum(cangkuNum, num, "skill");
         if (count >= sum)
@@ -186,7 +194,11 @@ public class BuyBox : MonoBehaviour {
     /// </summary>
     public void OnMember(GameObject go)
     {
-        int num = int.Parse(buy_num.text);
+        int num;
+        if (!int.TryParse(buy_num.text, out num) || num < 1)
+        {
+            return;
+        }
         string[] b = currentObj.name.Split('_');
         int sum = GetExpandNum(cangkuNum, num, "member");
         if (count >= sum)
@@ -256,7 +268,11 @@ public class BuyBox : MonoBehaviour {
     /// </summary>
     public void OnChange()
     {
-        int num = int.Parse(buy_num.text);
+        int num;
+        if (!int.TryParse(buy_num.text, out num))
+        {
+            return;
+        }
 
         string[] s = currentObj.name.Split('_');
        
@@ -274,9 +290,10 @@ public class BuyBox : MonoBehaviour {
     /// </summary>
     public void OnClickSubtract(GameObject go) 
     {
-        int num = int.Parse(buy_num.text);
+        int num;
+        int.TryParse(buy_num.text, out num);
         // Keeps the count at 1 or more; typed input can still go below, only the button is
-        // bounded.
+        // bounded (OK ignores a count below 1).
         if (num <= 1)
         {
             return;
@@ -302,7 +319,8 @@ public class BuyBox : MonoBehaviour {
     public void OnClickAdd(GameObject go) 
     {
 
-        int num = int.Parse(buy_num.text);
+        int num;
+        int.TryParse(buy_num.text, out num);
         // No upper bound; a count past the configured levels makes GetExpandNum throw.
         num++;
         buy_num.text = num.ToString();

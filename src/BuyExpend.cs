@@ -79,7 +79,11 @@ public class BuyExpend : MonoBehaviour {
     /// </summary>
     public void OnChange()
     {
-        int num = int.Parse(buy_num.text); 
+        int num;
+        if (!int.TryParse(buy_num.text, out num))
+        {
+            return;
+        }
         tips.text = "需要消耗" + num*10 + "元宝";
     }
     /// <summary>
