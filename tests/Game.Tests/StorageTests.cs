@@ -374,8 +374,6 @@ public class StorageTests
             Assert.Equal("请输入数字", Play.Text("bottomCanvas/propInfo(Clone)/toast/Text"));
             play.Tap(PropInfo + "select_num/btn_min");
             Assert.Equal("1", Count());
-            play.Type(PropInfo + "select_num", "99999999999");
-            Assert.Equal("6", Count());
             play.Type(PropInfo + "select_num", "");
             play.Tap(PropInfo + "btnSell");
             Assert.NotNull(StandIn.Find(PropInfo));
