@@ -146,13 +146,10 @@ public class DuelWar : GsUIForm
     {
         logs = null;
         count = 0;
-        // Entries are separated by '@', and empty entries are dropped. An empty log never reaches
-        // PlayNum, so neither the result nor the stop of the looping sound happens.
+        // Entries are separated by '@', and empty entries are dropped. An empty log goes straight
+        // to the result.
         logs = str.Split(new char[] { '@' }, StringSplitOptions.RemoveEmptyEntries);
-        if (logs.Length > 0)
-        {
-            PlayNum(count);
-        }
+        PlayNum(count);
     }
 
     /// <summary>
@@ -183,14 +180,20 @@ public class DuelWar : GsUIForm
                 OnMove(int.Parse(substr[1]), int.Parse(substr[2]), int.Parse(substr[3]));
                 break;
             case "a":
-                Singleton<SoundManager>.Instance.playAudio(audiosources[1], "baseattack_"+termMap[int.Parse(substr[1])].weapontype, 2, false);
+                if (termMap.ContainsKey(int.Parse(substr[1])))
+                {
+                    Singleton<SoundManager>.Instance.playAudio(audiosources[1], "baseattack_"+termMap[int.Parse(substr[1])].weapontype, 2, false);
+                }
                 OnAttack(int.Parse(substr[1]), int.Parse(substr[2]), int.Parse(substr[3]), int.Parse(substr[4]), int.Parse(substr[5]));
                 break;
             case "s":
                 OnStat(int.Parse(substr[1]), int.Parse(substr[2]));
                 break;
             case "k":
-                Singleton<SoundManager>.Instance.playAudio(audiosources[1], "skillattack_" + termMap[int.Parse(substr[1])].weapontype, 2, false);
+                if (termMap.ContainsKey(int.Parse(substr[1])))
+                {
+                    Singleton<SoundManager>.Instance.playAudio(audiosources[1], "skillattack_" + termMap[int.Parse(substr[1])].weapontype, 2, false);
+                }
                 UseSkill(str);
                 break;
             case "o":
@@ -223,8 +226,8 @@ public class DuelWar : GsUIForm
     }
 
     /// <summary>
-    /// An attacker missing from the map leaves no callback, so the replay stops at this entry. The
-    /// same happens in OnCompleteAttack when the target is gone.
+    /// An attacker missing from the map is skipped and the replay advances. A target gone in
+    /// OnCompleteAttack leaves no callback, so the replay stops at this entry.
     /// </summary>
     void OnAttack(int id, int desId, int hpvalue, int crit, int douhit)
     {
@@ -238,6 +241,10 @@ public class DuelWar : GsUIForm
             {
                 OnCompleteAttack(desId, hpvalue, crit);
             }, 0, douhit);
+        }
+        else
+        {
+            PlayNum(count);
         }
     }
 
@@ -256,8 +263,8 @@ public class DuelWar : GsUIForm
     }
 
     /// <summary>
-    /// Only stat 4 plays a dodge and continues the replay. Any other value moves the member to the
-    /// front but never calls PlayNum.
+    /// Stat 4 plays a dodge and continues the replay when it ends. Any other value moves the member
+    /// to the front and continues at once.
     /// </summary>
     public void OnStat(int id, int stat )
     {
@@ -266,6 +273,10 @@ public class DuelWar : GsUIForm
         if (stat == 4)
         {
             atkMember.OnDodge(OnCompleteDodge);
+        }
+        else
+        {
+            PlayNum(count);
         }
     }
 

@@ -269,9 +269,8 @@ public class GsAttackMember:MonoBehaviour
 	{
 		string iconStr = string.Empty;
 		if (skillType == 1) {
-		zSkillCfg skillCfg = Singleton<GsGameData>.Instance.skillCfgMap_1[skillId];
-
 			if (skillId != 0) {
+				zSkillCfg skillCfg = Singleton<GsGameData>.Instance.skillCfgMap_1[skillId];
 				iconStr = skillCfg.icon;
 			}
 		} else if (skillType == 2) {
@@ -283,8 +282,10 @@ public class GsAttackMember:MonoBehaviour
 		obj.transform.SetParent(skillPanel, false);
 		Image skillImg = obj.GetComponent<Image>();
 		Debuger.Log("iconStr:"+iconStr);
-		// The icon key must exist in skillResMap, or this lookup throws.
-		skillImg.sprite = Singleton<GsResourceManager>.Instance.skillResMap[iconStr];
+		// A skill with no icon key shows the bare effect; any other key must exist in skillResMap.
+		if (iconStr != string.Empty) {
+			skillImg.sprite = Singleton<GsResourceManager>.Instance.skillResMap[iconStr];
+		}
 		skillImg.DOColor(new Color(skillImg.color.r, skillImg.color.g, skillImg.color.b, 0), 0.75f).OnComplete(()=>{OnSkillShowComplete(obj, myComplete);});
 	}
 

@@ -323,12 +323,9 @@ public class GsBattle : GsUIForm
         count = 0;
 
         // The log is a list of records joined by '@', and empty records are dropped.
-        // "m,1,2,3@@o,4" gives two records, and an empty log starts no playback.
+        // "m,1,2,3@@o,4" gives two records, and an empty log goes straight to the result.
         logs = str.Split(new char[] { '@' }, System.StringSplitOptions.RemoveEmptyEntries);
-        if (logs.Length > 0)
-        {
-            PlayNum(count);
-        }
+        PlayNum(count);
     }
     /// <summary>
     /// Drives the replay one record at a time. Every handler that animates passes a completion
@@ -539,10 +536,15 @@ public class GsBattle : GsUIForm
     {
         GsAttackMember ta = atkMemberMap[id];
         ta.gameObject.transform.SetAsLastSibling();
-        // Stat 4 plays the dodge animation, whose completion resumes the replay.
+        // Stat 4 plays the dodge animation, whose completion resumes the replay. Any other stat
+        // resumes it at once.
         if (stat == 4)
         {
             ta.OnDodge(OnCompleteDodge);
+        }
+        else
+        {
+            PlayNum(count);
         }
     }
     public void OnCompleteDodge()

@@ -161,6 +161,19 @@ public class AdventureTests
     }
 
     [Fact]
+    public void StageWithNobodyInTheLineupEndsAtOnceLost()
+    {
+        using (var play = Open(hero => hero.members.ForEach(m => m.place = 0)))
+        {
+            play.Tap(Map + "1/ins_10003");
+            play.Until(() => Fight != null && Fight.isOver, "the battle's end");
+            Assert.NotNull(StandIn.Find(Battle + "warResult/failurer"));
+            Assert.Equal("1/3", Play.Text(Map + "1/ins_10003/instance_count/count_text"));
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
     public void StageNeedsChivalryAndACooldown()
     {
         using (var play = Open(hero => hero.chivalrous = 10))

@@ -104,6 +104,54 @@ public class DuelTests
         }
     }
 
+    /// <summary>A duel term for the player's main member, standing at (2, y).</summary>
+    static LitJson.JsonData Term(int no, Player owner, int y)
+    {
+        Member m = owner.FindMember(owner.playerid);
+        LitJson.JsonData term = J.Obj();
+        term["No"] = no;
+        term["code"] = m.id;
+        term["hp"] = m.hp;
+        term["mp"] = m.mp;
+        term["x"] = 2;
+        term["y"] = y;
+        term["life"] = m.life;
+        term["weapontype"] = 2;
+        term["type"] = "member";
+        term["name"] = m.nickname;
+        term["termName"] = owner.uid.ToString();
+        term["diyface"] = J.Ints(m.diyface);
+        return term;
+    }
+
+    [Fact]
+    public void ReplayGoesOnPastAnOddStatAnUntypedSkillAndADeadCastersSkill()
+    {
+        using (var play = new Play(server =>
+        {
+            Player hero = Play.Seeded(server);
+            Player rival = Play.Seeded(server, "rival");
+            LitJson.JsonData term = J.Arr();
+            term.Add(Term(1, hero, 3));
+            term.Add(Term(2, rival, 1));
+            server.World.pks.Add(new PkRecord
+            {
+                id = 9001, uid = hero.uid, touid = rival.uid, iswin = 0, winprestige = Duel.WinPrestige, lostprestige = Duel.LostPrestige,
+                term = term, winid = rival.uid, warlog = "a,2,1,300,0,0@s,1,1,0@k,2,14,0,20,0,1@a,2,1,2000,0,0@o,1@k,1,14,1,20,0,2"
+            });
+        }))
+        {
+            play.Login();
+            Open(play);
+            play.Tap(Ground + "infoPanel/logattack");
+            const string Log = Ground + "DuelAttackLog/";
+            play.Tap(Log + "logscrollview/content/logitem(Clone)/replay_9001");
+            WatchToTheEnd(play, Log);
+            Assert.NotNull(StandIn.Find(Log + "attack(Clone)/warResult/failurer"));
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
     [Fact]
     public void NoFreeTriesLeftChallengeCostsFiveAcer()
     {
