@@ -2441,10 +2441,12 @@ public class GsGameNet
             zskill.defend_place = this._lastSkillPlace > 5 ? this._lastSkillPlace - 5 : 0;
             // The slot is already taken, so the skill in it is reset to unused with no place
             // before the new one goes in. Otherwise the Add below would throw on a duplicate key.
+            // A learned skill is reset in skillData; a self-created one is the slot's own.
             if (MyMember.skillMap.ContainsKey(this._lastSkillPlace))
             {
                 
-                zSkill tmp = Singleton<GsGameData>.Instance.skillData[MyMember.skillMap[this._lastSkillPlace].code];
+                int tmpCode = MyMember.skillMap[this._lastSkillPlace].code;
+                zSkill tmp = tmpCode > 12 ? Singleton<GsGameData>.Instance.skillData[tmpCode] : MyMember.skillMap[this._lastSkillPlace];
                 tmp.used = false;
                 tmp.attack_place = 0;
                 tmp.defend_place = 0;

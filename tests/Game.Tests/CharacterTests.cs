@@ -364,6 +364,23 @@ public class CharacterTests
     }
 
     [Fact]
+    public void ASkillTakesTheSlotOfASelfCreatedOne()
+    {
+        using (var play = Open(hero => hero.zcskills[0].attack_place = 2))
+        {
+            const string Form = Forms + "skillSelectPanel/";
+            play.Tap(SkillSlots + "skill_item_2/skill_2_2_101_1");
+            Assert.Equal("<color=#FFFFFF>逸风剑意</color>", Play.Text(Form + "top/skill_item_panel/skill_item/equip_name"));
+            play.Tap(Form + "scrollView/content/IconItem(Clone)");
+            play.Tap(Form + "top/skill_item_panel/skill_item/btn_uload");
+            play.Until(() => StandIn.Find(SkillSlots + "skill_item_2/skill_1_2_101_14") != null, "the skill in slot 2");
+            Assert.Equal(14, Play.Data.memberMap[101].skillMap[2].code);
+            Assert.Equal(0, play.Seeded().zcskills[0].attack_place);
+            Assert.Empty(StandIn.Errors);
+        }
+    }
+
+    [Fact]
     public void AnotherMembersSkillShowsItsDetails()
     {
         using (var play = Open())
