@@ -196,7 +196,7 @@ public class GsAttackMember:MonoBehaviour
 		}
 		if (mp > 0 && currMp>0) {
 			float xx=0;
-			currMp -= mp;
+			currMp = currMp > mp ? currMp - mp : 0;
 			// The mana bar's scale is the remaining fraction, for example 30 of 120 mp gives 0.25.
 			xx = (float)currMp / (float)this.mp;
 			this.myMp.localScale = new Vector3(xx, xx, 1f);
@@ -227,12 +227,13 @@ public class GsAttackMember:MonoBehaviour
 	
 		float xx = 0;
 		// A rise above max fills the bar and sets currHp to max; a fall to zero or below empties
-		// the bar. For example, hp 200, currHp 150 and a delta of -50 give currHp 100 and a scale
-		// of 0.5.
+		// the bar and sets currHp to 0. For example, hp 200, currHp 150 and a delta of -50 give
+		// currHp 100 and a scale of 0.5.
 		if(currHp+_value>hp){
 			currHp=hp;
 			xx=1f;
 		}else if(currHp+_value <= 0){
+			currHp = 0;
 			xx = 0f;
 		}else{
 			currHp = currHp+_value;
@@ -248,6 +249,7 @@ public class GsAttackMember:MonoBehaviour
 			currMp=mp;
 			xx=1f;
 		}else if(currMp+_value <= 0){
+			currMp = 0;
 			xx = 0f;
 		}else{
 			currMp = currMp+_value;
@@ -483,7 +485,6 @@ public class GsAttackMember:MonoBehaviour
 				buffMap.Remove(key);
 			}
 			buffMap.Clear();
-			buffMap = null;
 		}
 	}
 }
