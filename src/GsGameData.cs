@@ -582,7 +582,7 @@ public class GsGameData : Singleton<GsGameData>
 
     public void LoadConfigVersion()
     {
-        this.LoadEquipCfg();
+        this.LoadConfigCfg();
     }
 
     /// <summary>
@@ -859,8 +859,7 @@ public class GsGameData : Singleton<GsGameData>
     }
 
     /// <summary>
-    /// The key is upgrade_id and life joined with no separator, so different pairs can collide. For
-    /// example, (1, 23) and (12, 3) both give "123", and the second Add throws.
+    /// The key is upgrade_id and life joined by '_', so (1, 23) gives "1_23" and (12, 3) "12_3".
     /// </summary>
     public void LoadUpgradeCfg()
     {
@@ -872,7 +871,7 @@ public class GsGameData : Singleton<GsGameData>
             for (int i = 0; i < jsonData2.Count; i++)
             {
                 zUpgrade item = JsonMapper.ToObject<zUpgrade>(jsonData2[i].ToJson());
-                this.upgradeCfgs.Add(item.upgrade_id.ToString() + item.life.ToString(), item);
+                this.upgradeCfgs.Add(item.upgrade_id.ToString() + "_" + item.life.ToString(), item);
             }
         }
     }
