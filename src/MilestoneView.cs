@@ -202,7 +202,6 @@ public class MilestoneView : GsUIForm
             else if(post.hasget == 1)//等1还要设置文字
             {
                 btn.transform.Find("Text").GetComponent<Text>().text = "已领取";
-                EventTriggerListener.Get(btn.gameObject).onClick = null;
             }
         }
     }

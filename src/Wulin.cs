@@ -68,18 +68,15 @@ public class Wulin : GsUIForm{
             {
                 DateTime tempTime = currentTime.AddDays(1);
                 nextTime = new DateTime(tempTime.Year, tempTime.Month, tempTime.Day, 22, 0, 0);
-                // setFlashTime below sets the day digit from the hours left: "00" once fewer than
-                // 24 hours remain.
-                tday.text = "01";
             }
             else
             {
                 nextTime = new System.DateTime(currentTime.Year, currentTime.Month, currentTime.Day, 22, 0, 0);
-                tday.text = "00";
             }
             
             System.TimeSpan leftTimeSpan = nextTime.Subtract(currentTime);
-            // Hours include whole days, e.g. Friday 20:30 gives 25:30, shown as 01 / 1 / 30.
+            // Hours include whole days, e.g. Friday 20:30 gives 25:30, shown as 01 / 1 / 30;
+            // setFlashTime sets the day digit from them, "00" once fewer than 24 hours remain.
             setFlashTime((int)leftTimeSpan.TotalHours, leftTimeSpan.Minutes);
 
             remainHour = (int)leftTimeSpan.TotalHours;
