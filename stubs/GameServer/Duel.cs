@@ -222,7 +222,7 @@ namespace GameServer
         /// TERM of a duel: {No, code, hp, mp, x, y, life, weapontype, type, name, termName (the
         /// owner's uid), diyface}.
         /// </summary>
-        private static JsonData Term(Fighter f, Player owner)
+        public static JsonData Term(Fighter f, Player owner)
         {
             JsonData json = J.Obj();
             json["No"] = f.No;

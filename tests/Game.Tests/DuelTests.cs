@@ -108,20 +108,7 @@ public class DuelTests
     static LitJson.JsonData Term(int no, Player owner, int y)
     {
         Member m = owner.FindMember(owner.playerid);
-        LitJson.JsonData term = J.Obj();
-        term["No"] = no;
-        term["code"] = m.id;
-        term["hp"] = m.hp;
-        term["mp"] = m.mp;
-        term["x"] = 2;
-        term["y"] = y;
-        term["life"] = m.life;
-        term["weapontype"] = 2;
-        term["type"] = "member";
-        term["name"] = m.nickname;
-        term["termName"] = owner.uid.ToString();
-        term["diyface"] = J.Ints(m.diyface);
-        return term;
+        return Duel.Term(new Fighter { No = no, code = m.id, hp = m.hp, mp = m.mp, x = 2, y = y, member = m, weapontype = 2 }, owner);
     }
 
     [Fact]
